@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace Utility
+{
+	static public class GameObjectEX
+	{
+		static public T GetOrAddComponent<T>(this GameObject go)
+			where T : Component
+		{
+			T result = go.GetComponent<T>();
+			// Unity's null check treats destroyed components as missing.
+			if (result == null)
+			{
+				result = go.AddComponent<T>();
+			}
+			return result;
+		}
+
+		static public void SetLayer(this GameObject go, int layer, bool includeChildren = true)
+		{
+			if (go == null) return;
+			if (includeChildren)
+			{
+				// Inactive children are skipped, since includeInactive defaults to false.
+				foreach (Transform t in go.GetComponentsInChildren<Transform>())
+				{
+					t.gameObject.layer = layer;
+				}
+			}
+			else
+			{
+				go.layer = layer;
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Utility.TreeModel
+{
+    public interface ITree
+    {
+        /// <summary>
+        /// Root may be the only entry point; the tree exposes nothing else.
+        /// </summary>
+        ITreeNode Root { get; }
+    }
+
+}

@@ -1,0 +1,346 @@
+using System;
+using System.Collections.Generic;
+using Utility.PoolSystem;
+using Utility.TreeModel.Internal;
+
+namespace Utility.TreeModel
+{
+    /// <summary>
+    /// The tree is held flattened in pre-order: root, then each child followed by its own subtree.
+    /// Root R with children A (which has child A1) and B gives R(depth 0), A(1), A1(2), B(1).
+    /// </summary>
+    public class TreeClipboard : DisposablePoolItem
+    {
+        private readonly List<NodeData> m_items = new List<NodeData>();
+
+        /// <summary>
+        /// Items come out of NodeDataList as copies, so readers cannot change the stored entries.
+        /// </summary>
+        public struct NodeData // 应保证为结构体
+        {
+            public int depth;
+            public int index;
+            public string key;
+            public object data;
+        }
+
+        public static TreeClipboard Spawn()
+        {
+            return SimplePools.Spawn<TreeClipboard>();
+        }
+
+        #region Read
+
+        public IReadOnlyList<NodeData> NodeDataList => m_items;
+
+        public bool IsEmpty => m_items.Count == 0;
+        public int NodeCount => m_items.Count;
+
+        /// <summary>
+        /// 尝试获取根节点 data，如无则返回 null
+        /// </summary>
+        public object TryGetRootData()
+        {
+            // Item 0 is always the root, because ReadNode adds it first.
+            if (m_items.TryGet(0, out var item))
+            {
+                return item.data;
+            }
+
+            return null;
+        }
+
+        public T TryGetRootData<T>()
+        {
+            var root = TryGetRootData();
+            // This returns default both for an empty clipboard and for data that is null or
+            // another type. The out overload at least reports whether a matching value was found.
+            if (root is T ret)
+            {
+                return ret;
+            }
+
+            return default;
+        }
+
+        public bool TryGetRootData<T>(out T data)
+        {
+            data = default;
+            
+            var root = TryGetRootData();
+            if (root is T ret)
+            {
+                data = ret;
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// 读取结构树剪贴板
+        /// </summary>
+        public void ReadNode<TNode>(TNode root) where TNode : class, ITreeNode_TransferData
+        {
+            // Clearing first means a null root leaves the clipboard empty rather than holding
+            // older data.
+            Clear();
+            if (root == null)
+            {
+                return;
+            }
+
+            ReadNode(root, 0);
+        }
+
+        private void ReadNode<TNode>(TNode n, int depth) where TNode : class, ITreeNode_TransferData
+        {
+            var data = new NodeData
+            {
+                depth = depth,
+                index = n.GetIndex(),
+                key = n.GetKey(),
+                data = n.ToData(),
+            };
+                
+            m_items.Add(data);
+
+            foreach (var node in n.Children)
+            {
+                // Null children are skipped, so they leave no item behind.
+                if (node != null)
+                {
+                    // Every child must also be a TNode, or the cast throws.
+                    ReadNode((TNode) node, depth + 1);
+                }
+            }
+        }
+
+        #endregion
+
+        #region Write
+
+        /// <summary>
+        /// This pairs items with existing children in order, without checking depth or index, and
+        /// never adds nodes. It returns false only for an empty clipboard.
+        /// </summary>
+        public bool WriteNodeByIndex_DataOnly<TNode>(TNode node) where TNode : class, ITreeNode_ReadOnlyList<TNode>, ITreeNode_TransferData
+        {
+            if (m_items.Count == 0)
+            {
+                return false;
+            }
+            
+            var endIndex = WriteNodeByIndex_DataOnlyInternal(node, 0);
+            // Leftover items mean the target had fewer nodes than were copied. This throws after
+            // the earlier nodes were already overwritten.
+            if (endIndex != m_items.Count)
+            {
+                throw new Exception($"Part of list is invalid, start at {endIndex}");
+            }
+            return true;
+        }
+
+        private int WriteNodeByIndex_DataOnlyInternal<TNode>(TNode n, int cachedIndex) where TNode : class, ITreeNode_ReadOnlyList<TNode>, ITreeNode_TransferData
+        {
+            n.FromData(m_items[cachedIndex].data);
+
+            var nextNodeIndex = cachedIndex + 1;
+            
+            // 直接遍历
+            // 不考虑结点内数据变化，所以 Data.Depth 不需要更新
+            var list = n.Children;
+            // The loop stops when items run out, so any extra children in the target keep their
+            // data.
+            for (var i = 0; i < list.Count && nextNodeIndex < m_items.Count; i++)
+            {
+                nextNodeIndex = WriteNodeByIndex_DataOnlyInternal(list[i], nextNodeIndex); // i 不会小于 0
+            }
+
+            return nextNodeIndex;
+        }
+
+        /// <summary>
+        /// This works like the data-only version, but it may add children with CreateNode and, with
+        /// isOverride, remove surplus ones.
+        /// </summary>
+        public bool WriteNodeByIndex<TNode>(TNode node, bool isOverride) where TNode : class, ITreeNode_List<TNode>, ITreeNode_TransferData, ITreeNode_CreatorList<TNode>
+        {
+            if (m_items.Count == 0)
+            {
+                return false;
+            }
+            
+            var endIndex = WriteNodeByIndexInternal(node, 0, isOverride);
+            if (endIndex != m_items.Count)
+            {
+                throw new Exception($"Part of list is invalid, start at {endIndex}");
+            }
+            return true;
+        }
+
+        private int WriteNodeByIndexInternal<TNode>(TNode n, int cachedIndex, bool isOverride) where TNode : class, ITreeNode_List<TNode>, ITreeNode_TransferData, ITreeNode_CreatorList<TNode>
+        {
+            n.FromData(m_items[cachedIndex].data);
+
+            var currIndex = 0;
+            var nextNodeIndex = cachedIndex + 1;
+            // This looks up the next item at depth n.Depth + 1, and its stored index sets how many
+            // children are visited. If none is found, no children are visited, and with isOverride
+            // all existing children are removed.
+            var isCurrIndexValid = TreeUtility.TryGetDepthData(m_items, nextNodeIndex, n.Depth + 1, out var currIndexData);
+            if (isCurrIndexValid)
+            {
+                currIndex = currIndexData.index; // 下个节点序号
+            }
+            
+            var list = n.Children;
+            var i = 0;
+            for (; i < currIndex; i++)
+            {
+                if (i >= list.Count)
+                {
+                    // Missing children are appended until position i exists.
+                    list.Add(n.CreateNode());
+                }
+
+                nextNodeIndex = WriteNodeByIndexInternal(list[i], nextNodeIndex, isOverride);
+            }
+            // 删除多余的
+            if (isOverride)
+            {
+                // Removing from the end down to i keeps earlier positions from shifting during
+                // removal.
+                for (var j = list.Count - 1; j >= i; j--)
+                {
+                    list.RemoveAt(j);
+                }
+            }
+
+            return nextNodeIndex;
+        }
+
+        public bool WriteNodeByKey_DataOnly<TNode>(TNode node) where TNode : class, ITreeNode_ReadOnlyDict<TNode>, ITreeNode_TransferData
+        {
+            if (m_items.Count == 0)
+            {
+                return false;
+            }
+            
+            var endIndex = WriteNodeByKeyInternal_DataOnly(node, 0);
+            if (endIndex != m_items.Count)
+            {
+                throw new Exception($"Part of list is invalid, start at {endIndex}");
+            }
+            return true;
+        }
+
+        private int WriteNodeByKeyInternal_DataOnly<TNode>(TNode n, int cachedIndex) where TNode : class, ITreeNode_ReadOnlyDict<TNode>, ITreeNode_TransferData
+        {
+            n.FromData(m_items[cachedIndex].data);
+
+            var nextNodeIndex = cachedIndex + 1;
+            
+            // 直接遍历
+            // 不考虑结点内数据变化，所以 Data.Depth 不需要更新
+            var list = n.Children;
+            // Pairing follows the dictionary's enumeration order; keys are not compared.
+            foreach (var value in list.Values)
+            {
+                nextNodeIndex = WriteNodeByKeyInternal_DataOnly(value, nextNodeIndex);
+            }
+
+            return nextNodeIndex;
+        }
+
+        public bool WriteNodeByKey<TNode>(TNode node, bool isOverride) where TNode : class, ITreeNode_Dict<TNode>, ITreeNode_TransferData, ITreeNode_CreatorDict<TNode>
+        {
+            if (m_items.Count == 0)
+            {
+                return false;
+            }
+            
+            var endIndex = WriteNodeByKeyInternal(node, 0, isOverride);
+            if (endIndex != m_items.Count)
+            {
+                throw new Exception($"Part of list is invalid, start at {endIndex}");
+            }
+            return true;
+        }
+
+        private int WriteNodeByKeyInternal<TNode>(TNode n, int cachedIndex, bool isOverride) where TNode : class, ITreeNode_Dict<TNode>, ITreeNode_TransferData, ITreeNode_CreatorDict<TNode>
+        {
+            n.FromData(m_items[cachedIndex].data);
+
+            var nextNodeIndex = cachedIndex + 1;
+            var isCurrIndexValid = TreeUtility.TryGetDepthData(m_items, nextNodeIndex, n.Depth + 1, out var currIndexData);
+            var isRemoveExtra = isOverride;
+
+            // Keys are copied before the loop, so the dictionary can change while writing.
+            var cache = ArrayPoolEx.RentTemp<string>(n.Children.Keys);
+            if (isCurrIndexValid)
+            {
+                // 如遇到下个节点序号非法，跳过
+                for (var i = 0; i < cache.Length.value; i++)
+                {
+                    var key = cache.array[i];
+                    if (n.Children.TryGetValue(key, out var c))
+                    {
+                        nextNodeIndex = WriteNodeByKeyInternal(c, nextNodeIndex, isOverride);
+                    }
+                    else
+                    {
+                        c = n.CreateNode(key);
+                        nextNodeIndex = WriteNodeByKeyInternal(c, nextNodeIndex, isOverride);
+                        n.AddNode(c.Key, c);
+                    }
+                }
+            }
+            else
+            {
+                // When no item follows at depth n.Depth + 1, children are neither written nor
+                // removed.
+                isRemoveExtra = false; // 是否真的存在下一个节点不重要，为非法数据时跳过
+            }
+
+            if (isRemoveExtra)
+            {
+                for (var i = 0; i < cache.Length.value; i++)
+                {
+                    // Clearing the rented slots keeps old key strings out of the pooled array
+                    // before it is refilled.
+                    cache.array[i] = null;
+                }
+                ArrayPoolEx.RentTemp(n.Children.Keys, ref cache);
+                
+                foreach (var pair in n.Children)
+                {
+                    if (!cache.Contains(pair.Value.Key))
+                    {
+                        n.RemoveNode(pair.Value);
+                    }
+                }
+            }
+
+            // The rented array is returned to the pool on every path before leaving.
+            cache.ReturnToPool();
+            
+            return nextNodeIndex;
+        }
+
+        #endregion
+        
+        public void Clear()
+        {
+            m_items.Clear();
+        }
+
+        protected override void OnDespawn(PoolEventContext context)
+        {
+            base.OnDespawn(context);
+            
+            // Despawned clipboards go back to the pool empty.
+            Clear();
+        }
+    }
+}
