@@ -206,7 +206,7 @@ namespace Utility
 
         public bool IsIntersect(FloatInterval other)
         {
-            return MinContainsMax(other.max) || MaxContainsMin(other.min);
+            return MinContainsMax(other.max) && MaxContainsMin(other.min);
         }
 
         public FloatInterval GetIntersect(FloatInterval other)

@@ -204,7 +204,7 @@ namespace Utility
 
         public bool IsIntersect(IntInterval other)
         {
-            return MinContainsMax(other.max) || MaxContainsMin(other.min);
+            return MinContainsMax(other.max) && MaxContainsMin(other.min);
         }
 
         public IntInterval GetIntersect(IntInterval other)
@@ -223,7 +223,8 @@ namespace Utility
         
         public IntInterval Shift(int value)
         {
-            return new IntInterval(min.value + value, max.value + value, min.isOpen, max.isOpen);
+            return new IntInterval(min.IsBounded ? min.value + value : (int?)null,
+                max.IsBounded ? max.value + value : (int?)null, min.isOpen, max.isOpen);
         }
     }
 }

@@ -648,7 +648,7 @@ namespace Utility
                 {
                     nullCount++;
                 }
-                else
+                else if (nullCount > 0)
                 {
                     list[(i - nullCount)] = list[i];
                     list[i] = null;

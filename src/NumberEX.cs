@@ -446,7 +446,7 @@ namespace Utility
         /// <param name="minInclude">是否包含左端点</param>
         /// <param name="maxInclude">是否包含右端点</param>
         /// <returns>是否落在范围内的真值</returns>
-        public static bool IsInInterval(this int n, int min, int max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new IntInterval(min, max, minInclude, maxInclude));
+        public static bool IsInInterval(this int n, int min, int max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new IntInterval(min, max, !minInclude, !maxInclude));
         /// <summary>
         /// 是否在区间内
         /// </summary>
@@ -456,7 +456,7 @@ namespace Utility
         /// <param name="minInclude">是否包含左端点</param>
         /// <param name="maxInclude">是否包含右端点</param>
         /// <returns>是否落在范围内的真值</returns>
-        public static bool IsInInterval(this int n, float min, float max, bool minInclude = true, bool maxInclude = true) => ((float)n).IsInInterval(new FloatInterval(min, max, minInclude, maxInclude));
+        public static bool IsInInterval(this int n, float min, float max, bool minInclude = true, bool maxInclude = true) => ((float)n).IsInInterval(new FloatInterval(min, max, !minInclude, !maxInclude));
 
 
 
@@ -476,7 +476,7 @@ namespace Utility
         /// <param name="minInclude">是否包含左端点</param>
         /// <param name="maxInclude">是否包含右端点</param>
         /// <returns>是否落在范围内的真值</returns>
-        public static bool IsInInterval(this float n, int min, int max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new FloatInterval(min, max, minInclude, maxInclude));
+        public static bool IsInInterval(this float n, int min, int max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new FloatInterval(min, max, !minInclude, !maxInclude));
         /// <summary>
         /// 是否在区间内
         /// </summary>
@@ -486,7 +486,7 @@ namespace Utility
         /// <param name="minInclude">是否包含左端点</param>
         /// <param name="maxInclude">是否包含右端点</param>
         /// <returns>是否落在范围内的真值</returns>
-        public static bool IsInInterval(this float n, float min, float max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new FloatInterval(min, max, minInclude, maxInclude));
+        public static bool IsInInterval(this float n, float min, float max, bool minInclude = true, bool maxInclude = true) => n.IsInInterval(new FloatInterval(min, max, !minInclude, !maxInclude));
 
 
 

@@ -188,9 +188,9 @@ public static class ResetUtility
                             ArrayEX.SetAll(array, att.defaultValue);
                         };
                 case ResetTypes.CallReset:
-                    // Reset is looked up with the same DeclaredOnly flags, on the member's
-                    // declared type.
-                    var resetInfo = memberType.GetParamLessMethod("Reset", flag)
+                    // Reset is looked up on the member's type and its base types, as IsAutoClearType
+                    // matches subclasses of the registered types.
+                    var resetInfo = memberType.GetParamLessMethod("Reset", flag & ~BindingFlags.DeclaredOnly)
                         ?? throw TryGetException(m, "cannot find method Reset()");
                     return obj =>
                     {
@@ -200,7 +200,7 @@ public static class ResetUtility
                         mObj.Invoke(resetInfo, null);
                     };
                 case ResetTypes.CallClear:
-                    var clearInfo2 = memberType.GetParamLessMethod("Clear", flag)
+                    var clearInfo2 = memberType.GetParamLessMethod("Clear", flag & ~BindingFlags.DeclaredOnly)
                         ?? throw TryGetException(m, "cannot find method Clear()");
                     return obj =>
                     {

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 using Utility.TextSystem;
 using Utility.PoolSystem;
 

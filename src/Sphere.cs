@@ -6,8 +6,8 @@ namespace Utility
 {
     public readonly struct Sphere : IEquatable<Sphere>
     {
-        public static readonly Circle Zero = new Circle(Vector3.zero, 0f);
-        public static readonly Circle UnitSphere = new Circle(Vector3.zero, 1f);
+        public static readonly Sphere Zero = new Sphere(Vector3.zero, 0f);
+        public static readonly Sphere UnitSphere = new Sphere(Vector3.zero, 1f);
 
         #region Data
 

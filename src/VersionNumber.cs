@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Utility.Constraints;
-using Utility.Extensions;
 using UnityEngine;
 
 namespace Utility
@@ -21,7 +19,7 @@ namespace Utility
         /// The pattern is an optional leading v, three numbers, then any number of "_tag" parts
         /// made of lowercase letters and digits. It is matched against lowercased input.
         /// </summary>
-        private static Regex fullPattern = new Regex(@"^[v]?(?<x>\d+).(?<y>\d+).(?<z>\d+)(?<suffix>_[0-9a-z]+)*$");
+        private static Regex fullPattern = new Regex(@"^[v]?(?<x>\d+)\.(?<y>\d+)\.(?<z>\d+)(?<suffix>_[0-9a-z]+)*$");
         private static Regex suffixPattern = new Regex("^[0-9a-z]+$");
         private static Regex suffixListPattern = new Regex("^(?<suffix>_[0-9a-z]+)*$");
 

@@ -142,7 +142,7 @@ namespace Utility.PoolSystem
             {
                 obj = m_pool.Pop();
             }
-            else if (TryDespawnDelayedObjects())
+            else if (TryDespawnDelayedObjects() && m_pool.Count > 0)
             {
                 obj = m_pool.Pop();
             }
@@ -199,7 +199,7 @@ namespace Utility.PoolSystem
         {
             var obj = InternalSpawn(out var createNew);
 
-            var context = CreateContext(parameter, createNew ? PoolEvents.CreateNew : PoolEvents.Spawn);
+            var context = CreateContext(parameter, createNew ? PoolEvents.OnCreate : PoolEvents.OnSpawn);
             OnSpawnObj(obj, context);
             InvokeOnSpawn(obj, context);
 
@@ -223,7 +223,7 @@ namespace Utility.PoolSystem
             // Fullness is sampled before the callbacks, so the context tells them whether the
             // object is about to be destroyed.
             var willDestroy = IsFull;
-            var context = CreateContext(null, willDestroy ? PoolEvents.RemovedAndDestroy : PoolEvents.Despawn);
+            var context = CreateContext(null, willDestroy ? PoolEvents.OnDestroy : PoolEvents.OnDespawn);
             InvokeOnDespawn(obj, context);
             OnDespawnObj(obj, context);
 

@@ -96,11 +96,6 @@ namespace Utility.PoolSystem
             return SimplePool<T>.SharedPool.Spawn(spawnKey, parameters);
         }
 
-        public static T Spawn<T>(params object[] parameters) where T : class, IPoolItem
-        {
-            return SimplePool<T>.SharedPool.Spawn(parameters);
-        }
-
         /// <summary>
         /// Each item is despawned and the collection is emptied afterwards, so callers must not
         /// reuse the items.

@@ -3,7 +3,6 @@ namespace Utility.PoolSystem
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Device;
     using JetBrains.Annotations;
     using UnityEngine;
 
@@ -323,6 +322,11 @@ namespace Utility.PoolSystem
 
         public UnityPoolItemRef(Component c) : this(c ? c.gameObject : null)
         {
+        }
+
+        public UnityPoolItemRef(GameObject go) : this(go ? go.GetComponent<UnityPoolItem>() : null)
+        {
+            m_go = go;
         }
 
         public Guid Guid { get; }

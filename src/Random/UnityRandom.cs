@@ -20,7 +20,7 @@ namespace Utility.Random
             float num;
             do
             {
-                num = Random.value;
+                num = UnityEngine.Random.value;
             }
             while (num == 1f);
             return num;

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Utility
+{
+    public static class SetEX
+    {
+        public static void RemoveRange<T>(HashSet<T> set, IEnumerable<T> items)
+        {
+            foreach (var item in items) set.Remove(item);
+        }
+    }
+}
