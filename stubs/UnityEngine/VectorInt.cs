@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine (a host these machines lack): Vector2Int and Vector3Int.
+using System;
+
+namespace UnityEngine
+{
+    public struct Vector2Int : IEquatable<Vector2Int>
+    {
+        public int x;
+        public int y;
+
+        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
+
+        public static Vector2Int up => new Vector2Int(0, 1);
+
+        public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
+
+        public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
+        public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
+        public bool Equals(Vector2Int other) => this == other;
+        public override bool Equals(object other) => other is Vector2Int v && this == v;
+        public override int GetHashCode() => HashCode.Combine(x, y);
+        public override string ToString() => $"({x}, {y})";
+    }
+
+    public struct Vector3Int : IEquatable<Vector3Int>
+    {
+        public int x;
+        public int y;
+        public int z;
+
+        public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
+
+        public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
+        public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
+        public bool Equals(Vector3Int other) => this == other;
+        public override bool Equals(object other) => other is Vector3Int v && this == v;
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
+        public override string ToString() => $"({x}, {y}, {z})";
+    }
+}
