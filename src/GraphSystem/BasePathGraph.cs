@@ -143,7 +143,7 @@ namespace Utility.GraphSystem
 					while (queue.Count > 0)
 					{
 						var n = queue.Dequeue();
-						((PathGraphNode<TNodeKey>)n).OnSetPartitionId(curId);
+						((BasePathGraphNode<TNodeKey>)n).OnSetPartitionId(curId);
 
 						foreach (var toEdge in n.EdgesIn)
 						{
@@ -200,6 +200,17 @@ namespace Utility.GraphSystem
 	public abstract class BasePathGraphNode<TNodeKey> : KeyedGraphNode<TNodeKey>
 	{
 		public int PartitionId { get; private set; }
+
+		public new IEnumerable<BasePathGraphEdge<TNodeKey>> EdgesOut
+		{
+			get
+			{
+				foreach (var edge in base.EdgesOut)
+				{
+					yield return (BasePathGraphEdge<TNodeKey>)edge;
+				}
+			}
+		}
 
 		protected override void OnDespawn(PoolEventContext context)
 		{

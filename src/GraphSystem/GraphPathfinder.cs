@@ -146,7 +146,7 @@ namespace Utility.GraphSystem
                 {
                     //边是否可行,边指向的节点是否可行。
                     //边是有向的,不能使用edge.AnotherNode
-                    if (CanPassEdge(graph, edge) && CanPassNode(graph, node))
+                    if (CanPassEdge(graph, edge) && CanPassNode(graph, edge.To))
                     {
                         float edgeCost = GetEdgeCost(edge);
                         // Edges with negative cost are skipped, so the G values never decrease

@@ -100,7 +100,8 @@ namespace Utility.GridSystem
 
 		/// <summary>
 		/// Returns cells within radius of the origin, ordered ring by ring outward. Radius 1 gives
-		/// 7 cells and radius 2 gives 19.
+		/// 7 cells and radius 2 gives 19. The same cells moved to center are added to collection
+		/// when one is given.
 		/// </summary>
 		public static ReadOnlyCollection<AxialHexGridCoord> GetCircle(AxialHexGridCoord center, int radius, ICollection<AxialHexGridCoord> collection)
 		{
@@ -117,6 +118,9 @@ namespace Utility.GridSystem
 				circleCache.Add(radius, ret);
 			}
 
+			if (collection != null)
+				foreach (var c in ret)
+					collection.Add(center + c);
 			return ret;
 		}
 
