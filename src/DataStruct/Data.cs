@@ -729,10 +729,7 @@ namespace Utility.DataStruct {
             return value.v_float4;
         }
 
-        /// <summary>
-        /// This overload shares the name AsIntTuple4 but takes and returns FloatTuple4.
-        /// </summary>
-        public FloatTuple4 AsIntTuple4(FloatTuple4 defaultValue) {
+        public FloatTuple4 AsFloatTuple4(FloatTuple4 defaultValue) {
             AssertIsType(Types.FloatTuple4, true);
             return IsFloatTuple4 ? value.v_float4 : defaultValue;
         }

@@ -49,7 +49,7 @@ namespace Utility.DataSystem
         public DataCapsule(string name, T defaultVal = default)
         {
             Name = name;
-            m_defaultVal = defaultVal;
+            m_val = m_defaultVal = defaultVal;
         }
 
         public DataCapsule<T> SetDefault(T defaultVal, bool setValueToDefault = true)
