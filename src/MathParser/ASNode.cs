@@ -309,10 +309,16 @@ namespace Utility.MathParser
             syntaxContext.Reset();
             RemoveWhiteSpace(exp);
             varSet.Clear();
-            NextToken();
             try
             {
-                Root = TernaryOperatorSyntax();
+                NextToken();
+                ASNode root = TernaryOperatorSyntax();
+                // Input left over after a whole expression, as in "1)", makes it invalid.
+                if (syntaxContext.name != "#")
+                {
+                    throw new Exception("语法分析异常");
+                }
+                Root = root;
             }
             catch
             {
@@ -485,7 +491,7 @@ namespace Utility.MathParser
         {
             // Variables and deferred kinds have no fixed type until evaluation, so null means
             // unknown here.
-            if (Root.NodeType == ASNode.NodeTypes.Variable || Root.OpType > OpType.Logic)
+            if (Root.NodeType == ASNode.NodeTypes.Variable || Root.OpType > OpType.Str)
             {
                 return null;
             }
@@ -495,6 +501,8 @@ namespace Utility.MathParser
                     return typeof(bool);
                 case OpType.Algo:
                     return typeof(double);
+                case OpType.Str:
+                    return typeof(string);
                 default:
                     throw new Exception("no map OpType please check");
             }

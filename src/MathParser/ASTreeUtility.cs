@@ -208,12 +208,15 @@ namespace Utility.MathParser
                 string substr = context.expression.Substring(context.index, Math.Min(op.Key.Length, context.expression.Length - context.index));
                 if (op.Key == substr)
                 {
+                    int end = context.index + op.Key.Length;
+                    // A name only counts as a whole word: "Total" is a variable, not T then "otal".
+                    if (IsWordChar(op.Key[op.Key.Length - 1]) && end < context.expression.Length && IsWordChar(context.expression[end]))
+                        continue;
                     if (op.Value.IsMathFunc)
                     {
                         // A function name only counts when '(' follows it directly; otherwise the
-                        // scan moves on. If the name ends the expression, this index is one past
-                        // the end and throws.
-                        if (context.expression[context.index + op.Key.Length] != '(')
+                        // scan moves on.
+                        if (end >= context.expression.Length || context.expression[end] != '(')
                             continue;
 
                         // The index is left on the last character of the name, not past it, so the
@@ -230,6 +233,8 @@ namespace Utility.MathParser
             }
             return false;
         }
+
+        private static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
 
         /// <summary>
         /// Keys must be unique and every Op must have a function; registering a name twice throws
