@@ -77,7 +77,7 @@ namespace Utility
         /// <param name="min">最小值</param>
         /// <param name="max">最大值</param>
         /// <returns>限制范围后的数据</returns>
-        public static float Clamp(this float value, float? min, float? max)
+        public static float Clamp(this float value, float? min, float? max = null)
         {
             // Min is applied before max, so with min 5, max 3 and value 0 the result is 5 and then
             // 3; max wins. A null bound leaves that side open.

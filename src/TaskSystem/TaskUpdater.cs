@@ -15,11 +15,11 @@ namespace Utility.TaskSystem
         float IUpdatable.TimeScale => 1;
         TimeData IUpdatable.TimeData => null;
 
-        void IUpdatable.OnStart(in UpdateContext context)
+        void IUpdatable.OnStart(UpdateContext context)
         {
         }
 
-        void IUpdatable.OnUpdate(in UpdateContext context)
+        void IUpdatable.OnUpdate(UpdateContext context)
         {
             // Returns early on an empty list so no context is built and no clean-up runs.
             if(m_list.Count <= 0)

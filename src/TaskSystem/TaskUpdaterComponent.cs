@@ -14,11 +14,15 @@ namespace Utility.TaskSystem
 
         private UpdaterComponent m_updaterComponent;
 
-        void IPoolItem.OnSpawn(in PoolEventContext context)
+        void IPoolItem.OnSpawn(PoolEventContext context)
         {
+            // The UpdaterComponent drops its targets on despawn, so a respawned object registers
+            // its task updater again.
+            if (!m_updaterComponent.Updater.TargetList.Contains(TaskUpdater))
+                m_updaterComponent.Updater.TargetList.Add(TaskUpdater);
         }
 
-        void IPoolItem.OnDespawn(in PoolEventContext context)
+        void IPoolItem.OnDespawn(PoolEventContext context)
         {
             TaskUpdater.Clear();
         }

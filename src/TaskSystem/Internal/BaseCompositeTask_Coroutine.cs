@@ -31,7 +31,7 @@ namespace Utility.TaskSystem.Internal
                     {
                         case TaskStatus.Succeed:
                         case TaskStatus.Failed:
-                        case TaskStatus.Stopped:
+                        case TaskStatus.Aborted:
                             // Steps the coroutine again in the same frame so an ended subtask does
                             // not cost an extra frame; the IsAlive check stops it once the
                             // coroutine has itself ended.

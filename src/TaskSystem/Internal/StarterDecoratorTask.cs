@@ -6,7 +6,7 @@ namespace Utility.TaskSystem.Internal
         {
             // The start check runs only while the target has not started; once started, the
             // condition is no longer checked.
-            if (TargetTask.Status == TaskStatus.PendingStart
+            if (TargetTask.Status == TaskStatus.NotStarted
                 && !StartCondition(context))
             {
                 return;
