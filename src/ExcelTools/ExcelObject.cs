@@ -557,7 +557,7 @@ namespace Utility.ExcelTools
 
                 // Existing items are released before reloading, so ReadFile replaces rather than
                 // merges the data.
-                this.m_rowItems.ClearDictValues();
+                SimplePools.ClearDictValues(this.m_rowItems);
 
                 for (int i = m_setting.firstDataRowNum; i <= sheet.LastRowNum; i++)
                 {
@@ -615,7 +615,7 @@ namespace Utility.ExcelTools
                 }
 
                 //数据
-                var rowIndex = context.setting.headerRowNum + 1;
+                var rowIndex = context.setting.firstDataRowNum;
 
                 foreach (var rowItem in m_rowItems.Values)
                 {
@@ -654,6 +654,13 @@ namespace Utility.ExcelTools
                             }
                         }
                     }
+                }
+
+                // Rows past the last written one are stale in Edit mode and are removed.
+                for (int i = sheet.LastRowNum; i >= rowIndex; i--)
+                {
+                    var row = sheet.GetRow(i);
+                    if (row != null) sheet.RemoveRow(row);
                 }
 
                 // Writing the whole workbook to the truncated stream replaces the file in both
