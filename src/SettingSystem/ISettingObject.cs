@@ -10,10 +10,10 @@ namespace Utility.SettingSystem
         string ShowName { get; }
         Type SettingType { get; }
         /// <summary>
-        /// The bool defaults to false, so a plain call passes false; passing true asks for a new
-        /// Setting.
+        /// The bool defaults to false, so a plain call passes false; passing true runs the
+        /// Setting's Init again.
         /// </summary>
-        Setting GetSetting(bool newSetting = false);
+        Setting GetSetting(bool forceInit = false);
         bool Enabled { get; }
         void Normalize();
     }
@@ -24,7 +24,7 @@ namespace Utility.SettingSystem
         /// Hides the base GetSetting with a typed return; a call through the base interface uses
         /// the untyped member.
         /// </summary>
-        new TSetting GetSetting(bool newSetting = false);
+        new TSetting GetSetting(bool forceInit = false);
     }
 
 

@@ -144,7 +144,7 @@ namespace Utility.SettingSystem
         {
             // forceAdd skips the loaded check, so settings can be registered during loading; an
             // existing key is overwritten.
-            GetSettingsInternal(typeof(TSetting), forceAdd).dict[setting.Key] = setting;
+            GetSettingsInternal(typeof(TSetting), forceAdd).Add(setting);
         }
 
         public static void LogSettings(Type settingType)
@@ -181,15 +181,28 @@ namespace Utility.SettingSystem
 
         class Settings
         {
-            public readonly Setting firstSetting;
+            public Setting firstSetting;
             public readonly Dictionary<string, Setting> dict;
 
-            readonly object m_list;
+            readonly Type settingType;
+            object m_list;
 
             public Settings(Type settingType, IEnumerable<SettingScriptableObject> settings)
             {
+                this.settingType = settingType;
                 // Keyed by asset name; two enabled assets with the same name throw here.
                 dict = settings.ToDictionary(obj => obj.name, obj => obj.GetSetting());
+                BuildList();
+            }
+
+            public void Add(Setting setting)
+            {
+                dict[setting.Key] = setting;
+                BuildList();
+            }
+
+            void BuildList()
+            {
                 // A ReadOnlyCollection of the concrete type is built by reflection so the same
                 // object can be cast to IReadOnlyList of either Setting or the derived type.
                 var readOnlyListType = typeof(System.Collections.ObjectModel.ReadOnlyCollection<>).MakeGenericType(settingType);
