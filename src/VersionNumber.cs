@@ -188,8 +188,9 @@ namespace Utility
         {
             AssertIsValidSuffix(s);
             
+            // Matched up to the next "_" or the end, so removing "rc" leaves "_rc1" alone.
             var key = $"_{s}";
-            var index = Suffix.IndexOf(key, StringComparison.OrdinalIgnoreCase);
+            var index = (Suffix + "_").IndexOf(key + "_", StringComparison.OrdinalIgnoreCase);
             if (index >= 0)
             {
                 Suffix = Suffix.Remove(index, key.Length);
@@ -205,7 +206,8 @@ namespace Utility
         public bool ContainsSuffix(string s)
         {
             AssertIsValidSuffix(s);
-            return Suffix.Contains($"_{s}");
+            // A whole tag must match: "_rc1" does not contain the tag "rc".
+            return (Suffix + "_").Contains($"_{s}_");
         }
 
         /// <summary>

@@ -300,7 +300,7 @@ namespace Utility.PoolSystem
         {
             // A null key always passes, even on a locked pool, and the comparison is by reference.
             // A mismatch throws rather than returning false.
-            if (spawnKey == null || spawnKey == key) return true;
+            if (key == null || spawnKey == null || spawnKey == key) return true;
             throw new Exception("Spawn key not matched");
         }
 
