@@ -1,6 +1,5 @@
 using System;
 using Utility.PoolSystem;
-using Utility.TreeModel.Internal;
 
 namespace Utility.TreeModel
 {
@@ -35,7 +34,8 @@ namespace Utility.TreeModel
 			
 			if (m_root != null)
 			{
-				(m_root as ITreeNode_Callbacks)?.OnDestroy();
+				// The whole tree is detached and destroyed, so every node goes back to its pool.
+				m_root.RemoveSelf(true);
 				m_root = null;
 			}
 		}

@@ -12,7 +12,7 @@ namespace Utility.TreeModel
     [System.Serializable]
     public abstract class BaseTreeNodeSettingObject<TSelf>
         : SettingObject,
-        ITreeNodeBase_List<TSelf>,
+        ITreeNodeBase_CreatorList<TSelf>,
         INodeSettingObjectInternal,
         ISerializationCallbackReceiver
         where TSelf : BaseTreeNodeSettingObject<TSelf>, new()

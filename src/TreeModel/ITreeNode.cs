@@ -180,4 +180,86 @@ namespace Utility.TreeModel
         /// </summary>
         IEnumerable<string> Keys { get; }
     }
+
+    public interface ITreeNode_Child<out TChild> : ITreeNode
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_Parent<out TParent> : ITreeNode
+        where TParent : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_ReadOnlyList<out TChild> : ITreeNode_ReadOnlyList, ITreeNode_Child<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_ReadOnlyDict<out TChild> : ITreeNode_ReadOnlyDict, ITreeNode_Child<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_ReadOnlyDecorator<out TChild> : ITreeNode_ReadOnlyDecorator, ITreeNode_Child<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_CreatorList<TChild> : ITreeNode_List<TChild>, ITreeNode_CreateNode<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_CreatorDict<TChild> : ITreeNode_Dict<TChild>, ITreeNode_CreateNode<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNode_CreatorDecorator<TChild> : ITreeNode_Decorator<TChild>, ITreeNode_CreateNode<TChild>
+        where TChild : class, ITreeNode
+    {
+    }
+
+    /// <summary>
+    /// A node whose parent and children are all TNode, and which keeps the tree up to date through
+    /// the callbacks and its structure cache.
+    /// </summary>
+    public interface ITreeNodeBase<TNode> : ITreeNode_Parent<TNode>, ITreeNode_Child<TNode>, ITreeNode_Callbacks, ITreeNode_DataCache
+        where TNode : class, ITreeNode
+    {
+    }
+
+    /// <summary>
+    /// Read-only nodes carry no callbacks and no cache, so a snapshot can be one.
+    /// </summary>
+    public interface ITreeNodeBase_ReadOnlyList<TNode> : ITreeNode_Parent<TNode>, ITreeNode_ReadOnlyList<TNode>, ITreeNode_Index
+        where TNode : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNodeBase_ReadOnlyDict<TNode> : ITreeNode_Parent<TNode>, ITreeNode_ReadOnlyDict<TNode>, ITreeNode_Key
+        where TNode : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNodeBase_List<TNode> : ITreeNodeBase<TNode>, ITreeNodeBase_ReadOnlyList<TNode>, ITreeNode_List<TNode>, ITreeNode_IndexSet
+        where TNode : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNodeBase_Dict<TNode> : ITreeNodeBase<TNode>, ITreeNodeBase_ReadOnlyDict<TNode>, ITreeNode_Dict<TNode>, ITreeNode_KeySet
+        where TNode : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNodeBase_CreatorList<TNode> : ITreeNodeBase_List<TNode>, ITreeNode_CreatorList<TNode>
+        where TNode : class, ITreeNode
+    {
+    }
+
+    public interface ITreeNodeBase_CreatorDict<TNode> : ITreeNodeBase_Dict<TNode>, ITreeNode_CreatorDict<TNode>
+        where TNode : class, ITreeNode
+    {
+    }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Utility.PoolSystem;
-using Utility.TreeModel.Internal;
 
 namespace Utility.TreeModel
 {
@@ -143,26 +142,31 @@ namespace Utility.TreeModel
 
         private int WriteNodeByIndex_DataOnlyInternal<TNode>(TNode n, int cachedIndex) where TNode : class, ITreeNode_ReadOnlyList<TNode>, ITreeNode_TransferData
         {
-            n.FromData(m_items[cachedIndex].data);
+            var item = m_items[cachedIndex];
+            n.FromData(item.data, item.key, true);
 
             var nextNodeIndex = cachedIndex + 1;
             
             // 直接遍历
             // 不考虑结点内数据变化，所以 Data.Depth 不需要更新
-            var list = n.Children;
+            var count = n.GetCount();
             // The loop stops when items run out, so any extra children in the target keep their
-            // data.
-            for (var i = 0; i < list.Count && nextNodeIndex < m_items.Count; i++)
+            // data. Null slots are skipped, as ReadNode skips them.
+            for (var i = 0; i < count && nextNodeIndex < m_items.Count; i++)
             {
-                nextNodeIndex = WriteNodeByIndex_DataOnlyInternal(list[i], nextNodeIndex); // i 不会小于 0
+                var child = n.GetChild(i);
+                if (child != null)
+                {
+                    nextNodeIndex = WriteNodeByIndex_DataOnlyInternal(child, nextNodeIndex);
+                }
             }
 
             return nextNodeIndex;
         }
 
         /// <summary>
-        /// This works like the data-only version, but it may add children with CreateNode and, with
-        /// isOverride, remove surplus ones.
+        /// Each item is written into the child at its stored index, which CreateNode adds when the
+        /// slot is empty; with isOverride, children that no item names are removed.
         /// </summary>
         public bool WriteNodeByIndex<TNode>(TNode node, bool isOverride) where TNode : class, ITreeNode_List<TNode>, ITreeNode_TransferData, ITreeNode_CreatorList<TNode>
         {
@@ -181,39 +185,32 @@ namespace Utility.TreeModel
 
         private int WriteNodeByIndexInternal<TNode>(TNode n, int cachedIndex, bool isOverride) where TNode : class, ITreeNode_List<TNode>, ITreeNode_TransferData, ITreeNode_CreatorList<TNode>
         {
-            n.FromData(m_items[cachedIndex].data);
+            var item = m_items[cachedIndex];
+            n.FromData(item.data, item.key, isOverride);
 
-            var currIndex = 0;
             var nextNodeIndex = cachedIndex + 1;
-            // This looks up the next item at depth n.Depth + 1, and its stored index sets how many
-            // children are visited. If none is found, no children are visited, and with isOverride
-            // all existing children are removed.
-            var isCurrIndexValid = TreeUtility.TryGetDepthData(m_items, nextNodeIndex, n.Depth + 1, out var currIndexData);
-            if (isCurrIndexValid)
+            using (var written = Buffers.SpawnSet<int>())
             {
-                currIndex = currIndexData.index; // 下个节点序号
-            }
-            
-            var list = n.Children;
-            var i = 0;
-            for (; i < currIndex; i++)
-            {
-                if (i >= list.Count)
+                // The children of this item are the items that follow one level deeper. If none is
+                // found, no children are visited, and with isOverride all existing children are
+                // removed.
+                while (TreeUtility.TryGetDepthData(m_items, nextNodeIndex, item.depth + 1, out var childData))
                 {
-                    // Missing children are appended until position i exists.
-                    list.Add(n.CreateNode());
+                    written.Add(childData.index);
+                    nextNodeIndex = WriteNodeByIndexInternal(n.GetOrAddNewChild(childData.index), nextNodeIndex, isOverride);
                 }
-
-                nextNodeIndex = WriteNodeByIndexInternal(list[i], nextNodeIndex, isOverride);
-            }
-            // 删除多余的
-            if (isOverride)
-            {
-                // Removing from the end down to i keeps earlier positions from shifting during
-                // removal.
-                for (var j = list.Count - 1; j >= i; j--)
+                // 删除多余的
+                if (isOverride)
                 {
-                    list.RemoveAt(j);
+                    // Slots are cleared rather than removed, so the written children keep their
+                    // indices; empty slots at the end are trimmed.
+                    for (var j = n.GetCount() - 1; j >= 0; j--)
+                    {
+                        if (!written.Contains(j))
+                        {
+                            n.SetChildNull(j, true);
+                        }
+                    }
                 }
             }
 
@@ -237,17 +234,17 @@ namespace Utility.TreeModel
 
         private int WriteNodeByKeyInternal_DataOnly<TNode>(TNode n, int cachedIndex) where TNode : class, ITreeNode_ReadOnlyDict<TNode>, ITreeNode_TransferData
         {
-            n.FromData(m_items[cachedIndex].data);
+            var item = m_items[cachedIndex];
+            n.FromData(item.data, item.key, true);
 
             var nextNodeIndex = cachedIndex + 1;
             
             // 直接遍历
             // 不考虑结点内数据变化，所以 Data.Depth 不需要更新
-            var list = n.Children;
             // Pairing follows the dictionary's enumeration order; keys are not compared.
-            foreach (var value in list.Values)
+            foreach (var child in n.Children)
             {
-                nextNodeIndex = WriteNodeByKeyInternal_DataOnly(value, nextNodeIndex);
+                nextNodeIndex = WriteNodeByKeyInternal_DataOnly((TNode) child, nextNodeIndex);
             }
 
             return nextNodeIndex;
@@ -270,60 +267,42 @@ namespace Utility.TreeModel
 
         private int WriteNodeByKeyInternal<TNode>(TNode n, int cachedIndex, bool isOverride) where TNode : class, ITreeNode_Dict<TNode>, ITreeNode_TransferData, ITreeNode_CreatorDict<TNode>
         {
-            n.FromData(m_items[cachedIndex].data);
+            var item = m_items[cachedIndex];
+            n.FromData(item.data, item.key, isOverride);
 
             var nextNodeIndex = cachedIndex + 1;
-            var isCurrIndexValid = TreeUtility.TryGetDepthData(m_items, nextNodeIndex, n.Depth + 1, out var currIndexData);
-            var isRemoveExtra = isOverride;
-
-            // Keys are copied before the loop, so the dictionary can change while writing.
-            var cache = ArrayPoolEx.RentTemp<string>(n.Children.Keys);
-            if (isCurrIndexValid)
+            // When no item follows one level deeper, children are neither written nor removed.
+            if (!TreeUtility.TryGetDepthData(m_items, nextNodeIndex, item.depth + 1, out var childData))
             {
-                // 如遇到下个节点序号非法，跳过
-                for (var i = 0; i < cache.Length.value; i++)
-                {
-                    var key = cache.array[i];
-                    if (n.Children.TryGetValue(key, out var c))
-                    {
-                        nextNodeIndex = WriteNodeByKeyInternal(c, nextNodeIndex, isOverride);
-                    }
-                    else
-                    {
-                        c = n.CreateNode(key);
-                        nextNodeIndex = WriteNodeByKeyInternal(c, nextNodeIndex, isOverride);
-                        n.AddNode(c.Key, c);
-                    }
-                }
-            }
-            else
-            {
-                // When no item follows at depth n.Depth + 1, children are neither written nor
-                // removed.
-                isRemoveExtra = false; // 是否真的存在下一个节点不重要，为非法数据时跳过
+                return nextNodeIndex; // 是否真的存在下一个节点不重要，为非法数据时跳过
             }
 
-            if (isRemoveExtra)
+            using (var keys = Buffers.SpawnSet<string>())
             {
-                for (var i = 0; i < cache.Length.value; i++)
+                do
                 {
-                    // Clearing the rented slots keeps old key strings out of the pooled array
-                    // before it is refilled.
-                    cache.array[i] = null;
+                    keys.Add(childData.key);
+                    // A key the node lacks gets a new child from CreateNode.
+                    nextNodeIndex = WriteNodeByKeyInternal(n.GetOrAddNewChild(childData.key), nextNodeIndex, isOverride);
                 }
-                ArrayPoolEx.RentTemp(n.Children.Keys, ref cache);
-                
-                foreach (var pair in n.Children)
+                while (TreeUtility.TryGetDepthData(m_items, nextNodeIndex, item.depth + 1, out childData));
+
+                if (isOverride)
                 {
-                    if (!cache.Contains(pair.Value.Key))
+                    // Keys are copied before removing, because each removal changes the key
+                    // collection.
+                    using (var oldKeys = Buffers.SpawnList(n.Keys))
                     {
-                        n.RemoveNode(pair.Value);
+                        foreach (var key in oldKeys)
+                        {
+                            if (!keys.Contains(key))
+                            {
+                                n.RemoveChild(key, true);
+                            }
+                        }
                     }
                 }
             }
-
-            // The rented array is returned to the pool on every path before leaving.
-            cache.ReturnToPool();
             
             return nextNodeIndex;
         }

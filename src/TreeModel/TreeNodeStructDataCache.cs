@@ -49,7 +49,7 @@ namespace Utility.TreeModel
             if (!m_dirty_leafWard)
             {
                 m_dirty_leafWard = true;
-                (node.Parent as ITreeNode_DataCache)?.DataCache?.SetDirtyLeafWard(node);
+                (node.Parent as ITreeNode_DataCache)?.DataCache?.SetDirtyLeafWard(node.Parent);
             }
         }
 
@@ -95,8 +95,7 @@ namespace Utility.TreeModel
         }
 
         /// <summary>
-        /// The flags are not touched here, so the values are only rebuilt once a dirty mark is set
-        /// again.
+        /// Both sides are marked dirty, so the values are rebuilt on the next read.
         /// </summary>
         public void Reset()
         {
@@ -104,6 +103,8 @@ namespace Utility.TreeModel
             m_depth = -1;
             m_height = -1;
             m_subTreeSize = -1;
+            m_dirty_leafWard = true;
+            m_dirty_rootWard = true;
         }
     }
 }

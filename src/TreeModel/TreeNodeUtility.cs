@@ -1356,14 +1356,14 @@ namespace Utility.TreeModel
             }
         }
         /// <summary>
-        /// CanRemoveChild is asked even when no child exists under key, so the node decides. With
+        /// Returns false when no child exists under key or the node refuses the removal. With
         /// isDestroy, the subtree is destroyed before the child's own OnDestroy.
         /// </summary>
         public static bool RemoveChild(this ITreeNode_Dict node, string key, bool isDestroy)
         {
             node = node ?? throw new ArgumentNullException(nameof(node));
             var child = node.GetChild(key);
-            if (node.CanRemoveChild(child, key))
+            if (child != null && node.CanRemoveChild(child, key))
             {
                 node.InternalRemove(key);
                 OnDictRemoveChild(node, child);
@@ -1673,10 +1673,9 @@ namespace Utility.TreeModel
         public static void ListRemoveAllChild(this ITreeNode_List node, bool isDestroy)
         {
             // Children are removed from the end so that no remaining child has to be renumbered
-            // after each removal. The loop ends once the count reaches zero.
-            while (node.HasChild())
+            // after each removal. Each slot is tried once, so a refused child stays.
+            for (int index = node.GetCount() - 1; index >= 0; index--)
             {
-                int index = node.GetCount() - 1;
                 node.RemoveChild(index, isDestroy);
             }
         }
@@ -1757,7 +1756,7 @@ namespace Utility.TreeModel
         public static bool InsertChild<TChild>(this ITreeNode_List<TChild> node, TChild child, int index)
             where TChild : class, ITreeNode
         {
-            node = node ?? throw new ArgumentNullException(nameof(node));
+            AssertCanAdd<TChild>(node, child);
             if (index < 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(index));

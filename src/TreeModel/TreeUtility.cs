@@ -29,5 +29,30 @@ namespace Utility.TreeModel
             return tree.Root == node.GetRoot();
         }
         public static string GetStructureString(this ITree tree, System.Func<ITreeNode, string> nodeToString = null) => tree?.Root?.GetStructureString(nodeToString);
+
+        /// <summary>
+        /// The keys from the root down to node, as GetPathToDescendant gives them; null when the
+        /// root is not a keyed node or node is not below it.
+        /// </summary>
+        public static string GetPath(this ITree tree, ITreeNode node)
+        {
+            return (tree?.Root as ITreeNode_ReadOnlyDict)?.GetPathToDescendant(node as ITreeNode_Key);
+        }
+
+        /// <summary>
+        /// True when items holds an entry at index with the given depth, which is the next child
+        /// of a node one level up in the clipboard's pre-order list.
+        /// </summary>
+        internal static bool TryGetDepthData(System.Collections.Generic.IReadOnlyList<TreeClipboard.NodeData> items, int index, int depth, out TreeClipboard.NodeData data)
+        {
+            if (index < items.Count && items[index].depth == depth)
+            {
+                data = items[index];
+                return true;
+            }
+
+            data = default;
+            return false;
+        }
     }
 }
