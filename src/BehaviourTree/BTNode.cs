@@ -43,8 +43,8 @@ namespace Utility.BehaviourTree
                     if (ParentNode == null)
                     {
                         UnityEngine.Debug.LogError(FullName + ": Parent is null, thus cannot find Databoard");
+                        return null;
                     }
-                    // With no parent this line throws right after the log above.
                     _databoard = ParentNode.DataBoard;
                     if (_databoard == null)
                     {

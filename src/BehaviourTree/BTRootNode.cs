@@ -16,9 +16,7 @@ namespace Utility.BehaviourTree
         //根节点子节点无论成功与否只要结束就表示状态结束
         protected override Status OnUpdate()
         {
-            // The child's own result is ignored; with running never cleared this node reports
-            // Running on every tick.
-            ChildNode.Update();
+            running = ChildNode.Update() == Status.Running;
             return running ? Status.Running : Status.Success;
         }
 

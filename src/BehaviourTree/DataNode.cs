@@ -8,9 +8,7 @@ namespace Utility.BehaviourTree
     {
         public DataNode(DataBoard databoard = null)
         {
-            // With no board given, a fresh empty board is created, so children do not see the
-            // parent's board.
-            DataBoard = databoard ?? new DataBoard();
+            DataBoard = databoard;
         }
 
         protected override Status OnUpdate()

@@ -37,8 +37,6 @@ namespace Utility.BehaviourTree
             while (permIndex < childNodes.Count)
             {
                 int childIndex = perm[permIndex];
-                // An Error child is not matched here, so the loop ticks it again without moving
-                // on, until it returns something else.
                 switch (childNodes[childIndex].Update())
                 {
                     case Status.Success:
@@ -49,6 +47,8 @@ namespace Utility.BehaviourTree
                         break;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
             return Status.Failure;
@@ -98,6 +98,8 @@ namespace Utility.BehaviourTree
                         return Status.Failure;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
             return Status.Success;

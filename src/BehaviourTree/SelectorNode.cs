@@ -17,8 +17,6 @@ namespace Utility.BehaviourTree
             {
                 BTNode node = childNodes[currIndex];
 
-                // An Error child is not handled by the switch, so the loop ticks the same child
-                // again.
                 switch (node.Update())
                 {
                     case Status.Success:
@@ -28,6 +26,8 @@ namespace Utility.BehaviourTree
                         break;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
             return Status.Failure;
@@ -60,7 +60,6 @@ namespace Utility.BehaviourTree
             {
                 BTNode node = childNodes[currIndex];
 
-                // As with Selector, an Error result keeps the loop on the same child.
                 switch (node.Update())
                 {
                     case Status.Success:
@@ -70,6 +69,8 @@ namespace Utility.BehaviourTree
                         return Status.Failure;
                     case Status.Running:
                         return Status.Running;
+                    case Status.Error:
+                        return Status.Error;
                 }
             }
 
