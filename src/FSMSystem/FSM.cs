@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Utility.EventSystem;
-using Utility.ObjectSystem;
 using Utility.PoolSystem;
 using Utility.TaskSystem;
-using Utility.TimeSystem;
-using Utility.Timer;
 using Utility.TreeModel;
 using Utility.UpdaterSystem;
 

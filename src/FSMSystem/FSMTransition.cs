@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using Utility.EventSystem;
-using Utility.ObjectSystem;
 using Utility.PoolSystem;
-using Utility.TimeSystem;
-using Utility.Timer;
 using Utility.TreeModel;
 using System;
 using System.Collections.ObjectModel;

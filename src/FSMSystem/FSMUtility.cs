@@ -14,7 +14,7 @@ namespace Utility.FSMSystem
         // spawn&despawn
         public static TFSM SpawnFSM<TFSM>(string name = null) where TFSM : FSM
         {
-            return FSM.Spawn<TFSM>();
+            return FSM.Spawn<TFSM>(name);
         }
         public static FSM SpawnFSM(string name = null)
         {
@@ -383,8 +383,7 @@ namespace Utility.FSMSystem
         }
         public static FSMState Set_OnTasksEnd_Reenter(this FSMState state)
         {
-            // CanAddToState throws when the state already holds more than one SS_OnTasksEnd
-            // script.
+            // CanAddToState throws when the state already holds an SS_OnTasksEnd script.
             state.AddScripts<SS_OnTasksEnd_Reenter>();
             return state;
         }

@@ -25,8 +25,8 @@ namespace Utility.FSMSystem
         }
         public override bool CanAddToState(FSMState state)
         {
-            // Throws when the state already holds more than one SS_OnTasksEnd.
-            if (state.GetScriptsCount<SS_OnTasksEnd>() > 1)
+            // Throws when the state already holds an SS_OnTasksEnd.
+            if (state.GetScriptsCount<SS_OnTasksEnd>() > 0)
                 throw new Exception("Cannot have multiple OnTaskEnd scripts");
             return base.CanAddToState(state);
         }
