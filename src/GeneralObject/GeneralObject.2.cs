@@ -1,5 +1,4 @@
 using System;
-using Utility.GeneralObject.Attribute;
 using Object = UnityEngine.Object;
 
 namespace Utility.GeneralObject

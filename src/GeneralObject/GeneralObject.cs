@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
-using Utility.GeneralObject.Attribute;
 using Utility.GeneralObject.Internal;
 using Utility.PoolSystem;
 using Utility.UpdaterSystem;

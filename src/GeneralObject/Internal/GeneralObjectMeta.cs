@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Utility.GeneralObject.Attribute;
 using Object = UnityEngine.Object;
 
 namespace Utility.GeneralObject.Internal
