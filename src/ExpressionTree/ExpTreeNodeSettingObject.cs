@@ -19,9 +19,8 @@ namespace Utility.ExpressionTree {
             get => m_nodeType ?? (m_nodeType = ExpTreeSettingCenter.GetNodeType(type));
             set {
                 if (value != NodeType) {
-                    // Setting an unregistered type throws, and null counts as unregistered, so
-                    // Clear throws unless the type is already null.
-                    if (!ExpTreeSettingCenter.ContainsType(value)) throw new Exception($"Cannot find key of: {value}");
+                    // Setting an unregistered type throws; null clears the type, as Clear does.
+                    if (value != null && !ExpTreeSettingCenter.ContainsType(value)) throw new Exception($"Cannot find key of: {value}");
                     NodeTypeKey = ExpTreeSettingCenter.GetTypeKey(value);
                     m_nodeType = value;
                 }
@@ -33,7 +32,7 @@ namespace Utility.ExpressionTree {
                 // A new key clears the cached types and the parameter, since the old parameter may
                 // not fit the new type.
                 if (type != value) {
-                    if (!ExpTreeSettingCenter.ContainsKey(value))
+                    if (value != null && !ExpTreeSettingCenter.ContainsKey(value))
                         throw new Exception("Cannot find NodeTypeSetting of: " + value);
                     this.type = value;
                     m_nodeType = null;
