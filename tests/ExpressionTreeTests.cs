@@ -19,10 +19,9 @@ public class ExpressionTreeTests
         return node;
     }
 
-    static (string log, string output) Run(ExpTreeSettingObject obj, string name = "T")
+    static (string log, string output) Run(ExpTreeSettingObject obj)
     {
         var tree = ExpTree.SpawnTree<ExpTree>(obj.GetSetting(true));
-        tree.Name = name;
         var logger = TextBuilder.Spawn();
         var context = SimplePools.Spawn<ExpTreeContext>();
         context.Logger = logger;
@@ -41,7 +40,7 @@ public class ExpressionTreeTests
     [Fact]
     public void AuthoredTree_RunsAndLogs()
     {
-        var obj = new ExpTreeSettingObject();
+        var obj = new ExpTreeSettingObject { Key = "T" };
         Assert.Equal(typeof(RootNode), obj.Root.NodeType);
         var ifNode = N<IfNode>(obj.Root);
         N<Bool_ConstNode>(ifNode, true);

@@ -15,6 +15,8 @@ namespace Utility.ExpressionTree
             where TExpTree : ExpTree
         {
             var tree = SimplePools.Spawn<TExpTree>();
+            // The tree takes its setting's name, which Execute logs first.
+            tree.Name = treeSetting.Key;
             // Builds the whole tree from the root setting; a null root setting leaves Root null.
             tree.Root = SpawnNode(tree, treeSetting.Root);
             return tree;
