@@ -6,7 +6,7 @@ namespace Utility
     {
         public static void RemoveRange<T>(HashSet<T> set, IEnumerable<T> items)
         {
-            foreach (var item in items) set.Remove(item);
+            set.ExceptWith(items);
         }
     }
 }
