@@ -14,7 +14,7 @@ namespace Utility
 			// Indexing an IList avoids allocating an enumerator.
 			if (items is IList<T> lIndexer)
 			{
-				for (int i = 0; i < lIndexer.Count; i++)
+				for (int i = 0, count = lIndexer.Count; i < count; i++)
 				{
 					list.Add(lIndexer[i]);
 				}

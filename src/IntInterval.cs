@@ -172,9 +172,8 @@ namespace Utility
         }
         public bool IsEmpty
         {
-            // Only an interval open at both ends with equal values is empty. [2,2) is neither
-            // empty nor degenerate.
-            get { return IsBounded && IsOpen && AreEqual(min.value, max.value); }
+            // Equal values with either end open hold nothing, so (2,2) and [2,2) are empty.
+            get { return IsBounded && !IsClose && AreEqual(min.value, max.value); }
         }
         public bool IsDegenerate
         {

@@ -493,8 +493,7 @@ namespace Utility
         
         /// <summary>
         /// A List&lt;T&gt; is sorted in place by its own Sort. Any other IList&lt;T&gt; is copied
-        /// into a pooled buffer, sorted there, and then cleared and refilled, so it must support
-        /// Clear and Add.
+        /// into a pooled buffer, sorted there, and then written back by index, so an array works too.
         /// </summary>
         public static void Sort<T>(this IList<T> list, IComparer<T> comparer)
         {
@@ -507,8 +506,8 @@ namespace Utility
                 using var buffer = Buffers.SpawnList<T>(list);
                 buffer.Sort(comparer);
                 
-                list.Clear();
-                list.AddRangeOrNull(buffer);
+                for (int i = 0; i < buffer.Count; i++)
+                    list[i] = buffer[i];
             }
         }
 
@@ -523,8 +522,8 @@ namespace Utility
                 using var buffer = Buffers.SpawnList<T>(list);
                 buffer.Sort(comparison);
                 
-                list.Clear();
-                list.AddRangeOrNull(buffer);
+                for (int i = 0; i < buffer.Count; i++)
+                    list[i] = buffer[i];
             }
         }
         
@@ -539,8 +538,8 @@ namespace Utility
                 using var buffer = Buffers.SpawnList<T>(list);
                 buffer.Sort();
 
-                list.Clear();
-                list.AddRangeOrNull(buffer);
+                for (int i = 0; i < buffer.Count; i++)
+                    list[i] = buffer[i];
             }
         }
         
@@ -825,10 +824,10 @@ namespace Utility
         }
         
         /// <summary>
-        /// Returns the smallest non-negative value missing from the set. After sorting, the first
-        /// position whose value is greater than its position is the gap. For example, {3, 0, 1}
-        /// sorts to [0, 1, 3], and 2 is returned. Input [0, 1, 2] returns 3, and empty input
-        /// returns 0.
+        /// Returns the smallest non-negative value missing from the set. After sorting, the values
+        /// are walked counting up from 0, so repeats and negatives are passed over. For example,
+        /// {3, 0, 1} sorts to [0, 1, 3], and 2 is returned. Input [0, 1, 2] returns 3, and empty
+        /// input returns 0.
         /// </summary>
         public static int FindNextIndexInSeries(this IEnumerable<int> values)
         {
@@ -839,15 +838,16 @@ namespace Utility
             }
 
             buffer.Sort();
+            int next = 0;
             for (int i = 0; i < buffer.Count; i++)
             {
-                if (buffer[i] > i)
+                if (buffer[i] == next)
                 {
-                    return i;
+                    next++;
                 }
             }
 
-            return buffer.Count;
+            return next;
         }
 
         /// <summary>
@@ -879,15 +879,16 @@ namespace Utility
             }
             
             buffer.Sort();
+            int next = 0;
             for (int i = 0; i < buffer.Count; i++)
             {
-                if (buffer[i] > i)
+                if (buffer[i] == next)
                 {
-                    return i;
+                    next++;
                 }
             }
 
-            return buffer.Count;
+            return next;
         }
 
         /// <summary>

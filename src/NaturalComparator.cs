@@ -38,13 +38,12 @@ namespace Utility
                 return s.Substring(startIndex, length);
             }
 
-            // A null on either side compares equal to anything, including a non-null string.
+            // A null sorts before any string, and two nulls tie.
             if (s1 == null || s2 == null)
-                return 0;
+                return s2 == null ? (s1 == null ? 0 : 1) : -1;
 
             int idx1 = 0;
             int idx2 = 0;
-            int i1 = 0;
 
             while (idx1 < s1.Length || idx2 < s2.Length)
             {
@@ -63,15 +62,12 @@ namespace Utility
                 int result = 0;
                 if (Char.IsDigit(sub1[0]) && Char.IsDigit(sub2[0]))
                 {
-                    // Digit runs longer than int can hold make Convert.ToInt32 throw. Leading
-                    // zeros compare equal, so "01" and "1" tie and the comparison moves on to the
-                    // next run.
-                    int num1 = Convert.ToInt32(sub1);
-                    i1 = Convert.ToInt32(sub2);
-                    if (num1 < i1)
-                        result = -1;
-                    if (num1 > i1)
-                        result = 1;
+                    // Compared as text, so any length or digit script works: without leading
+                    // zeros the longer run is larger, and equal lengths compare ordinally. "01"
+                    // and "1" tie and the comparison moves on to the next run.
+                    var num1 = sub1.TrimStart('0');
+                    var num2 = sub2.TrimStart('0');
+                    result = num1.Length != num2.Length ? num1.Length.CompareTo(num2.Length) : string.CompareOrdinal(num1, num2);
                 }
                 else
                 {

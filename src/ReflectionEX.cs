@@ -110,8 +110,9 @@ namespace Utility
             if (type.IsGenericType == false) return type.Name;
             string name = type.GetGenericTypeDefinition().Name;
             // Generic definition names carry a backtick and arity, so "Dictionary`2" becomes
-            // "Dictionary<String, Int32>" after the arguments are formatted.
-            name = name.Substring(0, name.IndexOf('`'));
+            // "Dictionary<String, Int32>" after the arguments are formatted. A type nested in a
+            // generic class, such as List<int>.Enumerator, has no backtick.
+            name = name.Split('`')[0];
             string args = string.Join(", ", type.GetGenericArguments().Select(GetCodeName).ToArray());
             return $"{name}<{args}>";
         }
@@ -175,9 +176,9 @@ namespace Utility
         public static MethodInfo GetInterfaceMethod(this Type type, Type interfaceType, string name, Type[] paramTypes = null) {
             if (interfaceType.IsInterface == false) throw new Exception($"{interfaceType} is not interface type");
             if (IsGenericTypeDefinition(interfaceType)) {
-                // When the type implements several closed forms, such as IEquatable<A> and
-                // IEquatable<B>, the first one returned is used.
-                interfaceType = type.GetInterfaces().FirstOrDefault((m) => m.IsGenericType && (m.GetGenericTypeDefinition() == interfaceType));
+                // The type itself counts, as in HasInterface. When the type implements several
+                // closed forms, such as IEquatable<A> and IEquatable<B>, the first one is used.
+                interfaceType = type.GetInterfaces().Prepend(type).FirstOrDefault((m) => m.IsGenericType && (m.GetGenericTypeDefinition() == interfaceType));
                 if (interfaceType == null) return null;
             }
             return (paramTypes == null) ? interfaceType.GetMethod(name) : interfaceType.GetMethod(name, paramTypes);

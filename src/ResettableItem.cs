@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using Utility.TextSystem;
 using Utility.PoolSystem;
 

@@ -80,7 +80,7 @@ namespace Utility
 			{
 				if (buffer[i] == ' ')
 					buffer[i] = '\u3000';
-				else if (buffer[i] < 127)
+				else if (buffer[i] > 32 && buffer[i] < 127)
 					buffer[i] = (char)(buffer[i] + 65248);
 			}
 			return new string(buffer);

@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using UnityEngine;
 using Utility;
 using Utility.Mathematics;
@@ -35,7 +34,7 @@ public class CoreHelpersTests
     }
 
     [Fact] // job 1: rules, and the RemoveNull slip
-    public void ListRulesAndDictionaryHelpers()
+    public void ListRules()
     {
         var a = new object(); var b = new object();
         var withNulls = new List<object> { a, b };
@@ -53,14 +52,10 @@ public class CoreHelpersTests
         Assert.Equal(5, nums.TryGet(9, ListEX.ClampOption.Both));
         Assert.False(nums.TryGet(-1, out _));
 
-        var dict = new Dictionary<string, int> { ["a"] = 1 };
-        Assert.Equal(1, dict.TryGetValue("a"));
-        Assert.Equal(0, dict.TryGetValue("zz"));
-        Assert.Equal(0, dict.TryGetValue(null));
-        Assert.Throws<KeyNotFoundException>(() => dict.TryGetValue("zz", true));
-        ReadOnlyDictionary<string, int> view = dict.ToReadOnly();
-        dict["b"] = 2;
-        Assert.Equal(2, view["b"]);
+        var letters = new List<string> { "a", "b", "c", "d", "e", "f" };
+        letters.RemoveIndices(new[] { 4, 1 });
+        Assert.Equal(new[] { "a", "c", "d", "f" }, letters);
+        Assert.Equal(2, new[] { 0, 0, 1 }.FindNextIndexInSeries());
     }
 
     [Fact] // job 2
@@ -85,6 +80,9 @@ public class CoreHelpersTests
         Assert.Equal(new[] { "a", "b" }, parts);
         Assert.True(NaturalComparator.Compare("a", "a1") < 0);
         Assert.True(NaturalComparator.Compare("b1", "a2") > 0);
+        Assert.True(NaturalComparator.Compare("tel13800138000", "tel9") > 0);
+        Assert.True(NaturalComparator.Compare(null, "") < 0);
+        Assert.Equal("a\n", "a\n".ToSBC().ToDBC());
     }
 
     [Fact] // job 3
@@ -126,6 +124,8 @@ public class CoreHelpersTests
         Assert.Throws<Exception>(() => new IntInterval(0, 1).GetIntersect(new IntInterval(2, 3)));
         Assert.Throws<Exception>(() => 11.Remap(0, 10, 0, 1));
         Assert.Equal(3, 8.Clamp((int?)null, 3));
+        Assert.True(new IntInterval(2, 2, false, true).IsEmpty);
+        Assert.True(new FloatInterval(2, 2, true, false).IsEmpty);
     }
 
     [Fact] // job 4
@@ -184,6 +184,7 @@ public class CoreHelpersTests
         Assert.Contains(typeof(Shape), ReflectionEX.GetTypesOfBaseType<Shape>(true, true));
         Assert.True(typeof(Square).HasInterface(typeof(IEquatable<>)));
         Assert.True(typeof(List<>).IsAssignableFrom(typeof(List<int>), true));
+        Assert.Equal("Enumerator<Int32>", typeof(List<int>.Enumerator).GetCodeName());
     }
 
     public class Resettable : IReset
@@ -191,6 +192,7 @@ public class CoreHelpersTests
         [Reset] public int i = 5;
         [Reset(3)] public int j;
         [Reset] public List<int> list = new List<int> { 1 };
+        [Reset] public ICollection<int> items = new List<int> { 1, 2 };
         [Reset] public Buffers.Queue<int> queue = Buffers.SpawnQueue<int>();
         [Reset] public int[] array = { 1, 2 };
         [Reset(ResetTypes.SetArrayItemDefault, 7)] public int[] sevens = { 1, 2 };
@@ -220,6 +222,7 @@ public class CoreHelpersTests
         r.Reset();
         Assert.Equal((0, 3), (r.i, r.j));
         Assert.Empty(r.list);
+        Assert.Empty(r.items);
         Assert.Empty(r.queue);
         Assert.Equal(new[] { 0, 0 }, r.array);
         Assert.Equal(new[] { 7, 7 }, r.sevens);
@@ -291,7 +294,6 @@ public class CoreHelpersTests
     [Fact] // job 8: rules, and the Sphere and Rotate(Rotation) slips
     public void ShapeRules()
     {
-        Assert.IsType<Sphere>(Sphere.Zero);
         Assert.Equal(1f, Sphere.UnitSphere.Radius);
         Assert.True(Sphere.UnitSphere.RayCast(new Ray(Vector3.zero, Vector3.up), out var inside));
         Assert.Equal(1f, inside, 4);

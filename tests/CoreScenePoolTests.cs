@@ -98,6 +98,7 @@ public class CoreScenePoolTests
         Assert.Same(item, again);
         Assert.Equal(PoolEvents.OnSpawn, again.last.Event);
         Assert.Null(again.last.Parameter);
+        Assert.Throws<ArgumentException>(() => again.last.GetParam<int>(0));
         SimplePools.Despawn(again);
 
         var key = new SpawnKey();

@@ -55,17 +55,17 @@ public class DataTests
         Assert.Equal(new[] { 4, 5 }, ints);
 
         var floats = new FloatTuple4(0.1f, -2, 3.25f, 1e-7f);
-        Assert.Equal(floats, FloatTuple4.Parse(floats.ToString()));
+        Assert.Equal((Data)floats, Data.Parse(Types.FloatTuple4, ((Data)floats).ToString()));
         Assert.True(((Data)floats).TryGetItem(2, out var z));
         Assert.Equal(3.25, z.AsDouble());
         Assert.False(((Data)new IntTuple4()).TryGetItem(4, out _));
 
-        var bytes = ByteTuple16.Parse("000102030405060708090A0B0C0D0E0F");
+        var bytes = Data.Parse(Types.ByteTuple16, "000102030405060708090A0B0C0D0E0F");
         Assert.Equal("000102030405060708090A0B0C0D0E0F", bytes.ToString());
-        Assert.True(((Data)bytes).TryGetItem(9, out var b9));
+        Assert.True(bytes.TryGetItem(9, out var b9));
         Assert.Equal((Data)9, b9);
-        Assert.False(bytes.TryGetByte(16, out _));
-        Assert.Throws<FormatException>(() => IntTuple4.Parse("(1, 2, 3)"));
+        Assert.False(bytes.AsByteTuple16().TryGetByte(16, out _));
+        Assert.Throws<FormatException>(() => Data.Parse(Types.IntTuple4, "(1, 2, 3)"));
     }
 
     // Job 35: saved and loaded.
@@ -154,7 +154,6 @@ public class DataTests
 
         Assert.True(dict.Remove("a"));
         Assert.Null(slot.Key);
-        Assert.False(dict.ContainsKey("a"));
         Assert.False(dict.Remove("a"));
         Assert.Same(slot, dict["b"]);
         Assert.Equal("b", slot.Key);

@@ -10,8 +10,6 @@ namespace Utility.DataStructure
     {
         private readonly Dictionary<TKey, TValue> m_items = new Dictionary<TKey, TValue>();
 
-        public int Count => m_items.Count;
-
         public TValue this[TKey key]
         {
             get
@@ -24,8 +22,6 @@ namespace Utility.DataStructure
                 return item;
             }
         }
-
-        public bool ContainsKey(TKey key) => m_items.ContainsKey(key);
 
         public bool Remove(TKey key)
         {

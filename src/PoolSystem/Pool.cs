@@ -390,8 +390,7 @@ namespace Utility.PoolSystem
                 throw new ArgumentException($"Param[{index}] is {ListEX.TryGetItem(lst, index)?.GetType()}, not {typeof(T)}");
             }
 
-            // Throws a NullReferenceException instead when Parameter is null.
-            throw new ArgumentException($"Param is {Parameter.GetType()}, not IList");
+            throw new ArgumentException($"Param is {Parameter?.GetType().ToString() ?? "null"}, not IList");
         }
     }
 }
