@@ -7,6 +7,10 @@ using Xunit;
 
 namespace ExpressionTreeTests;
 
+[Utility.Tags("Base")] public abstract class TaggedBase : ActionNode { }
+[ExpTreeNode("TaggedChild", "", hide = true), Utility.Tags("Child")]
+public class TaggedChild : TaggedBase { protected override void OnExecute(ExpTreeContext context) { } }
+
 [Collection("Serial")]
 public class ExpressionTreeTests
 {
@@ -85,6 +89,7 @@ public class ExpressionTreeTests
         Assert.Equal(new[] { "Bool_Const" }, ExpTreeSettingCenter.GetNodeTypeOptionKeys(typeof(BoolNode)));
         Assert.Equal("控制/若", ExpTreeSettingCenter.GetShowName("If"));
         Assert.Contains("Standard", ExpTreeSettingCenter.GetTypeSetting("Root").tags);
+        Assert.Equal(new[] { "Base", "Child" }, ExpTreeSettingCenter.GetTypeSetting("TaggedChild").tags.Order());
         Assert.Null(ExpTreeSettingCenter.GetNodeType("Missing"));
         Assert.False(ExpTreeSettingCenter.ContainsKey(null));
     }

@@ -9,6 +9,13 @@ namespace GraphGridTests;
 [Collection("Serial")]
 public class GraphTests
 {
+    class CountingFinder : GraphPathfinder<string>
+    {
+        public int open;
+        protected override void OnPathfindStart() => open++;
+        protected override void OnPathfindEnd() => open--;
+    }
+
     static SimplePathGraph<string> Abc()
     {
         var g = new SimplePathGraph<string>();
@@ -28,7 +35,11 @@ public class GraphTests
         g.Partition();
         Assert.True(g.IsInSamePartition(g.GetNode<PathGraphNode<string>>("A"), g.GetNode<PathGraphNode<string>>("C")));
         Assert.False(g.IsInSamePartition(g.GetNode<PathGraphNode<string>>("A"), d));
-        Assert.Null(new GraphPathfinder<string>().AStarPathfind(g, "A", "D"));
+        // Every start is matched by an end, also on the early returns.
+        var counting = new CountingFinder();
+        Assert.Null(counting.AStarPathfind(g, "A", "D"));
+        Assert.Equal(0, counting.BFSPathfind(g, "A", "A").EdgeCount);
+        Assert.Equal(0, counting.open);
 
         g.RemoveNode("B");
         Assert.False(g.PartitionValid);
@@ -92,6 +103,10 @@ public class GraphTests
         copy.ConcatFirst(path);
         Assert.Equal("A->B,B->C", Str(copy));
         Assert.Throws<Exception>(() => copy.Concat(path));
+        var empty = GraphPath<string>.Spawn();
+        copy.Concat(empty);
+        copy.ConcatFirst(empty);
+        Assert.Equal("A->B,B->C", Str(copy));
     }
 }
 
@@ -137,6 +152,13 @@ public class GridTests
         Assert.DoesNotContain(path.Edges, e => e.To == SquareGridCoord.Zero);
         Assert.Null(new BlockingFinder { blocked = (1, 0) }.AStarPathfind(graph, (-1, 0), (1, 0)));
         Assert.Equal(2, new BlockingFinder { blocked = (5, 5) }.AStarPathfind(graph, (-1, 0), (1, 0)).EdgeCount);
+
+        // Removing a node twice leaves the node at the default key (0, 0) in place.
+        var corner = graph.GetNode<BasePathGraphNode<SquareGridCoord>>((1, 1));
+        graph.RemoveNode(corner);
+        graph.RemoveNode(corner);
+        Assert.Equal(8, graph.Nodes.Count());
+        Assert.True(graph.ContainsNode(SquareGridCoord.Zero));
     }
 
     [Fact]
@@ -174,6 +196,8 @@ public class GridTests
             {
                 Assert.Equal(c, g.GridPosToCoord(g.CoordToGridPos(c) + new Vector2(0.2f, -0.1f)));
                 Assert.Equal(c, g.OffsetToAxialCoord(g.AxialToOffsetCoord(c)));
+                var offset2 = g.AxialToOffsetCoord(c);
+                Assert.Equal(offset2, g.GridPosToOffsetCoord(g.OffsetCoordToGridPos(offset2)));
             }
         }
         Assert.Equal(new Vector2Int(-3, -3), AxialHexGridCoord.AxialToOffsetCoord_Flat_Odd((-3, -1)));

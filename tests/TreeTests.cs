@@ -67,6 +67,11 @@ public class TreeTests
         Assert.Equal(1, r.ChildCount);
         Assert.Null(a.Parent);
         Assert.Equal(pooled + 2, pool.PooledCount); // a and its child c
+        // A slot left empty by SetChild goes with the rest; an index past the end gives false.
+        Assert.True(r.SetChild(L("d"), 2));
+        r.RemoveAllChild(true);
+        Assert.Equal(0, r.ChildCount);
+        Assert.False(r.RemoveChild(0, true));
         r.RemoveSelf(true);
     }
 
@@ -77,6 +82,7 @@ public class TreeTests
         Assert.True(r.InsertChild(b, 0));
         Assert.Equal("b a", Names(r.EnumChildNodes()));
         Assert.Equal(1, a.GetIndex());
+        Assert.True(r.SetChild(a, 1)); // already there: nothing changes
         // A set past the end leaves null slots; clearing the last slot trims them.
         var d = L("d");
         Assert.True(r.SetChild(d, 4));
@@ -90,6 +96,7 @@ public class TreeTests
         Assert.Throws<Exception>(() => other.InsertChild(a, 0));
         Assert.Throws<Exception>(() => a.AddChild(r));
         Assert.Equal("o1", Names(other.EnumChildNodes()));
+        Assert.False(r.IsSibling(other)); // two roots are not siblings
         // Veto hooks: a refused add leaves the child free, a refused created node goes back to the pool.
         other.refuse = true;
         var free = L("free");
@@ -98,10 +105,11 @@ public class TreeTests
         var pooled = SimplePools.GetPool(typeof(LNode)).PooledCount;
         Assert.Null(other.AddNewChild());
         Assert.Equal(pooled + 1, SimplePools.GetPool(typeof(LNode)).PooledCount);
+        Assert.True(r.SetChild(L("h"), 3));
         r.refuse = true;
         Assert.False(r.RemoveChild(a, false));
-        r.RemoveAllChild(true);
-        Assert.Equal("b a", Names(r.EnumChildNodes()));
+        r.RemoveAllChild(true); // the empty slot goes without asking the hook
+        Assert.Equal("b a h", Names(r.EnumChildNodes()));
         r.refuse = other.refuse = false;
         foreach (var n in new[] { r, other, free }) n.RemoveSelf(true);
     }
@@ -114,6 +122,7 @@ public class TreeTests
         var b = root.GetOrAddNewDescendant("a\\b");
         var a = root.GetChild("a");
         Assert.Same(a, b.Parent);
+        Assert.True(root.SetChild("a", a)); // already there: nothing changes
         Assert.Same(b, root.GetDescendant("a\\b"));
         Assert.Same(b, root.GetOrAddNewDescendant("a\\b"));
         Assert.Equal("a\\b", root.GetPathToDescendant(b));
@@ -222,6 +231,10 @@ public class TreeTests
         var bad = "{\"nodeList\":[{\"info\":{\"depth\":0,\"index\":-1}},{\"info\":{\"depth\":2,\"index\":0}}]}";
         var ex = Assert.ThrowsAny<Exception>(() => JsonUtility.FromJson(bad, typeof(TreeObj)));
         Assert.Contains("Item depth is not connected", ex.ToString());
+
+        // Apply drops the empty slot that Update copied.
+        new NodeObj.ListWrapper().SetNode(obj.Root).Apply();
+        Assert.Equal(2, obj.Root.GetCount());
     }
 
     [Fact]
@@ -252,6 +265,13 @@ public class TreeTests
         Assert.Equal(Values(kSrc), Values(kDst));
         Assert.Same(keptA, kDst.GetChild("a"));
         Assert.Null(kDst.GetChild("x"));
+        // Data only: a target with one more key keeps that child's own data.
+        var kMore = SimplePools.Spawn<KNode>();
+        K(kMore, "b", "old");
+        K(kMore, "y", "Y");
+        kSrc.GetChild("a").TransferByKey_DataOnly(kMore);
+        Assert.Equal("=A b=B y=Y", Values(kMore));
+        kMore.RemoveSelf(true);
         kSrc.RemoveSelf(true);
         kDst.RemoveSelf(true);
     }

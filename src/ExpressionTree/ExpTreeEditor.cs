@@ -28,8 +28,10 @@ namespace Utility.ExpressionTree {
             this.hide = att.hide;
             this.order = att.order;
             this.paramType = att.paramType;
-            foreach (var attribute in ReflectionEX.GetCustomAttributes<TagsAttribute>(nodeType, true)) {
-                this.tags.AddRangeOrNull(attribute.Tags);
+            for (var type = nodeType; type != null; type = type.BaseType) {
+                foreach (var attribute in ReflectionEX.GetCustomAttributes<TagsAttribute>(type, false)) {
+                    this.tags.AddRangeOrNull(attribute.Tags);
+                }
             }
         }
     }

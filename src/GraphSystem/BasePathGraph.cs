@@ -86,7 +86,10 @@ namespace Utility.GraphSystem
 
 		public void RemoveNode(BasePathGraphNode<TNodeKey> node)
 		{
-			RemoveNode(node.Key);
+			if (ContainsNode(node))
+			{
+				OnRemoveNode(node);
+			}
 		}
 
 		public void RemoveEdge(BasePathGraphEdge<TNodeKey> edge)

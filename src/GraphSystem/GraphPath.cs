@@ -193,9 +193,7 @@ namespace Utility.GraphSystem
         /// </summary>
         public void Concat(GraphPath<TNodeKey> path)
         {
-            // A path that is not empty makes this call throw when the path passed in is empty,
-            // because its FirstEdge is null.
-            if (edges.Count == 0 || LastEdge.Edge.IsConnectedTo(path.FirstEdge.Edge))
+            if (edges.Count == 0 || path.EdgeCount == 0 || LastEdge.Edge.IsConnectedTo(path.FirstEdge.Edge))
             {
                 // Edges are copied into fresh PathEdge wrappers, so the path passed in keeps its
                 // own edges and must still be despawned by its owner.
@@ -215,7 +213,7 @@ namespace Utility.GraphSystem
         /// </summary>
         public void ConcatFirst(GraphPath<TNodeKey> path)
         {
-            if (edges.Count == 0 || path.LastEdge.Edge.IsConnectedTo(FirstEdge.Edge))
+            if (edges.Count == 0 || path.EdgeCount == 0 || path.LastEdge.Edge.IsConnectedTo(FirstEdge.Edge))
             {
                 // The source is walked from its tail while each edge is added at the front, so the
                 // original order is kept. With edges a→b, b→c added in front of c→d, the result is

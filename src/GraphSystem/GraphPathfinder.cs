@@ -51,16 +51,16 @@ namespace Utility.GraphSystem
         //bfs寻路初版实现,解决使用不可行边切断的路径问题
         protected bool InternalBFSPathfind(BasePathGraph<TNodeKey> graph, GraphPath<TNodeKey> path, BasePathGraphNode<TNodeKey> from, BasePathGraphNode<TNodeKey> to)
         {
-            // If the existence test fails, the method returns before OnPathfindEnd runs. Likewise
-            // for from == to.
             OnPathfindStart(); //执行预处理,将会计算复杂度为O(1)的路径存在性测试
 
             //判断路径是否不存在,如果不存在就直接返回
-            if (!FastPathExistenceTest(graph, from, to))
-                return false;
             // from == to counts as found with no edges added, so the path stays empty.
-            if (from == to)
-                return true;
+            var exists = FastPathExistenceTest(graph, from, to);
+            if (!exists || from == to)
+            {
+                OnPathfindEnd();
+                return exists;
+            }
 
             //存储等待查询的边,查询到的节点的前驱边的字典
             var queue = Buffers.SpawnQueue<BasePathGraphEdge<TNodeKey>>();
@@ -130,10 +130,12 @@ namespace Utility.GraphSystem
             OnPathfindStart(); //执行预处理,将会计算复杂度为O(1)的路径存在性测试
 
             //判断路径是否不存在,如果不存在就直接返回
-            if (!FastPathExistenceTest(graph, from, to))
-                return false;
-            if (from == to)
-                return true;
+            var exists = FastPathExistenceTest(graph, from, to);
+            if (!exists || from == to)
+            {
+                OnPathfindEnd();
+                return exists;
+            }
 
             //存储等待查询的边,查询到的节点的前驱边的字典
             var queue = SortedLinkedList<float, BasePathGraphEdge<TNodeKey>>.Spawn();

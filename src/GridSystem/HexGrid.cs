@@ -345,7 +345,7 @@ namespace Utility.GridSystem
 			return CoordToGridPos(axialCoord);
         }
 
-		public Vector2Int GridPosToOffsetCoord(Vector2Int pos)
+		public Vector2Int GridPosToOffsetCoord(Vector2 pos)
         {
 			var axialCoord = GridPosToCoord(pos);
 			return AxialToOffsetCoord(axialCoord);

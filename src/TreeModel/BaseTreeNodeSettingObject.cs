@@ -260,7 +260,10 @@ namespace Utility.TreeModel
 
                     foreach (var child in this)
                     {
-                        m_node.AddChild(child);
+                        if (child != null)
+                        {
+                            m_node.AddChild(child);
+                        }
                     }
                 }
             }

@@ -241,9 +241,14 @@ namespace Utility.TreeModel
             
             // 直接遍历
             // 不考虑结点内数据变化，所以 Data.Depth 不需要更新
-            // Pairing follows the dictionary's enumeration order; keys are not compared.
+            // Pairing follows the dictionary's enumeration order; keys are not compared. The loop
+            // stops when items run out, so any extra children in the target keep their data.
             foreach (var child in n.Children)
             {
+                if (nextNodeIndex >= m_items.Count)
+                {
+                    break;
+                }
                 nextNodeIndex = WriteNodeByKeyInternal_DataOnly((TNode) child, nextNodeIndex);
             }
 

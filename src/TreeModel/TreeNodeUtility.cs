@@ -117,17 +117,13 @@ namespace Utility.TreeModel
             var targetRoot = target.GetRoot();
             return nodeRoot != null && nodeRoot == targetRoot;
         }
-        /// <summary>
-        /// Two distinct nodes that both have no parent also count as siblings, since both parents
-        /// are null.
-        /// </summary>
         public static bool IsSibling(this ITreeNode node, ITreeNode target)
         {
             if (node == null || target == null || target == node)
             {
                 return false;
             }
-            return node.Parent == target.Parent;
+            return node.Parent != null && node.Parent == target.Parent;
         }
         public static bool IsParentOf(this ITreeNode node, ITreeNode target)
         {
@@ -999,12 +995,12 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_Decorator<TChild> node, TChild child, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
-            AssertCanAdd(node, child);
             var old = node.GetChild();
             if (old == child)
             {
                 return true;
             }
+            AssertCanAdd(node, child);
             if (old != null && !node.RemoveChild(isDestroy))
             {
                 return false;
@@ -1450,12 +1446,12 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_Dict<TChild> node, string key, TChild child, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
-            AssertCanAdd(node, child);
             var old = node.GetChild(key);
             if (old == child)
             {
                 return true;
             }
+            AssertCanAdd(node, child);
             if (old != null && !node.RemoveChild(key, isDestroy))
             {
                 return false;
@@ -1643,7 +1639,11 @@ namespace Utility.TreeModel
         {
             node = node ?? throw new ArgumentNullException(nameof(node));
             var child = node.GetChild(index);
-            if (node.CanRemoveChild(child, index))
+            if (index < 0 || index >= node.GetCount())
+            {
+                return false;
+            }
+            if (child == null || node.CanRemoveChild(child, index))
             {
                 node.InternalRemove(index);
                 int length = node.GetCount();
@@ -1723,7 +1723,6 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_List<TChild> node, TChild child, int index, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
-            AssertCanAdd<TChild>(node, child);
             if (index < 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
@@ -1733,6 +1732,7 @@ namespace Utility.TreeModel
             {
                 return true;
             }
+            AssertCanAdd<TChild>(node, child);
             if (old != null && !node.SetChildNull(index, isDestroy))
             {
                 return false;
