@@ -995,6 +995,7 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_Decorator<TChild> node, TChild child, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
+            node = node ?? throw new ArgumentNullException(nameof(node));
             var old = node.GetChild();
             if (old == child)
             {
@@ -1446,6 +1447,7 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_Dict<TChild> node, string key, TChild child, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
+            node = node ?? throw new ArgumentNullException(nameof(node));
             var old = node.GetChild(key);
             if (old == child)
             {
@@ -1638,11 +1640,11 @@ namespace Utility.TreeModel
         public static bool RemoveChild(this ITreeNode_List node, int index, bool isDestroy)
         {
             node = node ?? throw new ArgumentNullException(nameof(node));
-            var child = node.GetChild(index);
             if (index < 0 || index >= node.GetCount())
             {
                 return false;
             }
+            var child = node.GetChild(index);
             if (child == null || node.CanRemoveChild(child, index))
             {
                 node.InternalRemove(index);
@@ -1723,6 +1725,7 @@ namespace Utility.TreeModel
         public static bool SetChild<TChild>(this ITreeNode_List<TChild> node, TChild child, int index, bool isDestroy = true)
             where TChild : class, ITreeNode
         {
+            node = node ?? throw new ArgumentNullException(nameof(node));
             if (index < 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
