@@ -65,6 +65,34 @@ public class BehaviourTreeTests
         Assert.Equal(Status.Error, root.Status);
     }
 
+    // Counts the ticks that reach OnPreUpdate.
+    class Ticks : CheckNode
+    {
+        public int n;
+        protected override bool OnPreUpdate() => ++n > 0;
+        protected override bool Check(DataBoard databoard) => true;
+    }
+
+    [Fact]
+    public void CheckNodePreUpdatesOnceATick_ErrorIsResetOnTheNextTick()
+    {
+        var ticks = new Ticks();
+        Root().Add(ticks);
+        for (var i = 0; i < 3; i++) ticks.Update();
+        Assert.Equal(3, ticks.n);
+
+        var seen = true;
+        var sel = Select();
+        sel.Add(If(db => seen).Add(Sequence().Add(Task(db => Status.Error), Print("attack"))), Print("patrol"));
+        var root = Root();
+        root.Add(sel);
+        root.Update();
+        Assert.Equal(Status.Error, root.Status);
+        seen = false;
+        root.Update();
+        Assert.Equal(Status.Success, sel.Status);
+    }
+
     [Fact]
     public void Decorators_InvertRepeatUntilFail()
     {

@@ -1,3 +1,4 @@
+using System.Collections;
 using Utility.FSMSystem;
 using Utility.PoolSystem;
 using Utility.TaskSystem;
@@ -16,6 +17,13 @@ public class FSMTests
         public override void OnExit(FSMTransitionContext c) => Log.Add("-" + Name);
         public override void OnSignal(FSMSignalContext c) => Log.Add(Name + ">" + c.Signal);
         public override void OnSignalBack(FSMSignalContext c) => Log.Add(Name + "<" + c.Signal);
+    }
+
+    // A child sends "go" on enter; the root answers by entering its second child.
+    public class Relay : Rec
+    {
+        public override void OnEnter(FSMTransitionContext c) { base.OnEnter(c); if (State.Parent != null) FSM.SendSignal("go"); }
+        public override void OnSignal(FSMSignalContext c) { if (State.Parent == null) FSM.EnterState(State.GetChild(1)); }
     }
 
     [Fact]
@@ -51,6 +59,24 @@ public class FSMTests
     }
 
     [Fact]
+    public void SignalDuringTransition_QueuesTheAnsweringTransition()
+    {
+        var f = FSMUtility.SpawnFSM();
+        var a = f.Root.AddNewChild("A").AddScripts<Relay>();
+        f.Root.AddNewChild("B").AddScripts<Rec>();
+        var c = f.Root.AddNewChild("C").AddScripts<Rec>();
+        f.Root.AddScripts<Relay>();
+        var t = FSMTransition.Spawn(f);
+        t.AddEnterStep(a);
+        t.AddEnterStep(c);
+
+        Rec.Log.Clear();
+        f.DoTransition(t);
+        Assert.Equal(new[] { "+Root", "+A", "+C", "+B" }, Rec.Log.Where(s => s[0] == '+'));
+        SimplePools.Despawn(f);
+    }
+
+    [Fact]
     public void Job_StateTasksEndThenExitFSM()
     {
         var f = FSMUtility.SpawnFSM();
@@ -70,6 +96,27 @@ public class FSMTests
         Assert.Equal(1, done);
         Assert.False(f.IsInFSM);
         Assert.False(a.IsActive);
+        SimplePools.Despawn(f);
+    }
+
+    [Fact]
+    public void EnterAndWaitExit_WaitsUntilTheStateHasRunAndLeft()
+    {
+        var f = FSMUtility.SpawnFSM();
+        var sub = f.Root.AddNewChild("Sub").Set_AddTasksOnEnter(() => Tasks.WaitTime(1)).Set_OnTasksEnd_Exit();
+        var u = new Updater();
+        var doneAt = 0f;
+        IEnumerator Co()
+        {
+            yield return f.GetTask_EnterAndWaitExit(sub);
+            doneAt = u.Time;
+        }
+        var a = f.Root.AddNewChild("A").Set_AddTasksOnEnter(Co);
+        u.TargetList.Add(f);
+
+        f.EnterState(a);
+        for (var i = 0; i < 5; i++) u.Update(0.5f);
+        Assert.Equal(2f, doneAt);
         SimplePools.Despawn(f);
     }
 

@@ -61,6 +61,11 @@ public class GeneralObjectTests
 
         h.brain.Start();
         Assert.True(h.brain.IsRunning && h.brain.Fsm.Root.GetChild(0).IsActive);
+        // The context passed in again is neither disposed nor replaced.
+        var ctx = new MemoryStream();
+        h.brain.SetContext(ctx);
+        h.brain.SetContext(ctx);
+        Assert.True(ctx.CanRead && h.brain.FSMContext == ctx);
         var s = new HeroSettingObj().GetSetting();
         h.setting.SetSetting(s);
         Assert.Same(s, h.setting.Setting);

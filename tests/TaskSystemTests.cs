@@ -98,6 +98,16 @@ public class TaskSystemTests
         Run(Watch(Tasks.Composite.Sequential_AllSuccess(Tasks.New(Failing), never), "all"), 1);
         Run(Watch(Tasks.Composite.Parallel_AnySuccess(Tasks.WaitFrame(3), Tasks.WaitFrame(1)), "any"), 1);
         Assert.Equal(new[] { "1 all Failed", "1 never Aborted", "2 any Succeed" }, ends);
+
+        // An aborted child or target counts as a failed end; a null task to wait on is done at once.
+        Task Aborted() { var t = Tasks.WaitFrame(5); t.Abort(); return t; }
+        ends.Clear();
+        Run(Watch(Tasks.Composite.Sequential(Tasks.WaitFrame(1), Aborted()), "seq"), 1);
+        Run(Watch(Aborted().DelayStart(0), "delay"), 1);
+        Run(Watch(Aborted().StopIf(() => false), "stop"), 1);
+        Run(Watch(TaskUtility.InvertResult(Aborted()), "invert"), 1);
+        Run(Watch(Tasks.WaitTaskDone(null), "none"), 1);
+        Assert.Equal(new[] { "3 seq Succeed", "1 delay Failed", "1 stop Failed", "1 invert Failed", "1 none Succeed" }, ends);
     }
 
     [Fact]
@@ -147,6 +157,10 @@ public class TaskSystemTests
         Assert.Equal(new[] { 0.5f, 1f, 1.5f, 2f }, tweenZs);
         Assert.Equal(new[] { "3 move Succeed", "4 look Succeed", "4 tween Succeed" }, ends);
         Assert.Equal(1f, turner.forward.x, 4);
+
+        // Each run of a restarted tween applies the whole change.
+        Run(Tasks.Tween.TweenScale(tweened, new Vector3(2, 2, 2), 1f).Repeat(2), 0.25f);
+        Assert.Equal(4f, tweened.localScale.x, 4);
     }
 
     [Fact]

@@ -48,5 +48,9 @@ public class UpdaterTests
         child.Active = true;
         root.Update(1);
         Assert.Equal(new[] { "start 0.5", "update 0.5" }, target.Log);
+
+        // Updated on its own, the Updater still applies its source's scale.
+        child.Update(1);
+        Assert.Equal("update 0.5", target.Log[2]);
     }
 }

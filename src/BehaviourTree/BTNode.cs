@@ -67,9 +67,9 @@ namespace Utility.BehaviourTree
         /// </summary>
         public Status Update()
         {
-            // A node that finished last frame starts over fresh, so Success or Failure is seen by
-            // the caller for exactly one tick.
-            if (IsDone) Reset();
+            // A node that finished last frame, or ended in Error, starts over fresh, so its result
+            // is seen by the caller for exactly one tick.
+            if (IsDone || IsError) Reset();
 
             // Error is returned without being stored in Status unless OnPreUpdate called Error
             // itself.

@@ -7,15 +7,10 @@ namespace Utility.BehaviourTree
     {
         protected override Status OnUpdate()
         {
-            // This calls the virtual OnPreUpdate a second time on the same tick, after Update
-            // already called it.
-            if (OnPreUpdate())
-            {
-                if (!Check(DataBoard))
-                    return Status.Failure;
-                return Status.Success;
-            }
-            return Status.Error;
+            // Update has already called OnPreUpdate on this tick.
+            if (!Check(DataBoard))
+                return Status.Failure;
+            return Status.Success;
         }
 
         protected override bool OnPreUpdate() => true;

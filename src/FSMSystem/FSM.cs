@@ -326,9 +326,11 @@ namespace Utility.FSMSystem
                 ((IFSMStateInternal)state).OnSignalBack(ctx);
             }
 
+            // A lock already held by a running transition or update is kept.
+            var locked = m_transitionLocked;
             LockTransition();
             Send(target);
-            UnlockTransition();
+            if (!locked) UnlockTransition();
         }
 
         public void SendSignal(string signal, object param = null)

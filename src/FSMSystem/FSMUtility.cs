@@ -397,8 +397,8 @@ namespace Utility.FSMSystem
         // tasks of state
         public static Task GetTask_EnterAndWaitExit(this FSM fsm, FSMState target, object param = null)
         {
-            // The state is entered first. The task then succeeds once the target is no longer
-            // active.
+            // The state is entered first. The task then succeeds once the target has been active
+            // and is no longer.
             target.Enter(param);
             return Internal.WaitStateTask.Spawn(target, true);
         }

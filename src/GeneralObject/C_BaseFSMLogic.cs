@@ -73,9 +73,9 @@ namespace Utility.GeneralObject
         }
         protected void SetContext(object context)
         {
-            // Replacing the context disposes the old one if it is IDisposable, even when the same
-            // object is passed in again.
-            if (FSMContext != null)
+            // Replacing the context disposes the old one if it is IDisposable; the same object
+            // passed in again is kept as it is.
+            if (FSMContext != null && FSMContext != context)
             {
                 (FSMContext as IDisposable)?.Dispose();
                 FSMContext = null;

@@ -98,8 +98,8 @@ namespace Utility.TaskSystem
             FailCount = 0;
         }
         /// <summary>
-        /// Only succeeded and failed states are counted; any other status leaves the counters
-        /// unchanged.
+        /// Succeeded and failed children are counted, and an aborted child counts as failed; any
+        /// other status leaves the counters unchanged.
         /// </summary>
         protected void RecordSubtask(Task task)
         {
@@ -111,6 +111,7 @@ namespace Utility.TaskSystem
                     SuccessCount++;
                     break;
                 case TaskStatus.Failed:
+                case TaskStatus.Aborted:
                     EndCount++;
                     FailCount++;
                     break;

@@ -53,8 +53,7 @@ namespace Utility.UpdaterSystem
 
         bool IUpdatable.KeepUpdate => Active;
         /// <summary>
-        /// This is only seen by a parent Updater. The standalone Update(dt) applies m_timeScale
-        /// alone and ignores TimeScaleSource.
+        /// A parent Updater and the standalone Update(dt) both apply this scale.
         /// </summary>
         float IUpdatable.TimeScale => m_timeScale * (TimeScaleSource?.TimeScale ?? 1f);
         TimeData IUpdatable.TimeData => TimeData;
@@ -171,7 +170,7 @@ namespace Utility.UpdaterSystem
                 return;
             }
             
-            TimeDataUtility.Update(TimeData, dt, m_timeScale);
+            TimeDataUtility.Update(TimeData, dt, ((IUpdatable)this).TimeScale);
 
             InternalUpdate(dt);
         }

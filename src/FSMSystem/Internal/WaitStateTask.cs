@@ -4,13 +4,14 @@ using Utility.TaskSystem;
 namespace Utility.FSMSystem.Internal
 {
     /// <summary>
-    /// If waitIfInState is true, succeeds once the target is inactive. If false, succeeds once it
-    /// is active.
+    /// If waitIfInState is true, succeeds once the target has been seen active and is inactive
+    /// again. If false, succeeds once it is active.
     /// </summary>
     public class WaitStateTask : Task
     {
         private FSMState m_target;
         private bool m_waitIfInState;
+        private bool m_seenInState;
 
 
 
@@ -25,12 +26,13 @@ namespace Utility.FSMSystem.Internal
         {
             if (m_target.IsActive)
             { 
+                m_seenInState = true;
                 if(!m_waitIfInState)
                     Success();
             }
             else
             {
-                if(m_waitIfInState)
+                if(m_waitIfInState && m_seenInState)
                     Success();
             }
         }
@@ -41,6 +43,7 @@ namespace Utility.FSMSystem.Internal
             // Reset so a pooled task does not keep its old target alive.
             m_target = null;
             m_waitIfInState = false;
+            m_seenInState = false;
         }
     }
 }

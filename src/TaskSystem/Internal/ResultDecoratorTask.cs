@@ -28,17 +28,17 @@ namespace Utility.TaskSystem.Internal
         }
 
         /// <summary>
-        /// Other end states, such as stopped, are not handled, so this task does not end on them.
+        /// Other end states, such as aborted or error, fail this task.
         /// </summary>
         protected override void OnTargetEnd(TaskStatus targetStatus)
         {
             switch (targetStatus)
             {
-                case TaskStatus.Succeed:
-                    Fail();
-                    break;
                 case TaskStatus.Failed:
                     Success();
+                    break;
+                default:
+                    Fail();
                     break;
             }
         }

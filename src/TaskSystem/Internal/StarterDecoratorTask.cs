@@ -19,6 +19,7 @@ namespace Utility.TaskSystem.Internal
                     Success();
                     break;
                 case TaskStatus.Failed:
+                case TaskStatus.Aborted:
                     Fail();
                     break;
             }

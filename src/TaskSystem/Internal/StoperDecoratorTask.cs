@@ -30,6 +30,7 @@ namespace Utility.TaskSystem.Internal
                     Success();
                     break;
                 case TaskStatus.Failed:
+                case TaskStatus.Aborted:
                     Fail();
                     break;
             }

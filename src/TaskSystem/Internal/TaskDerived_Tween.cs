@@ -72,6 +72,11 @@ namespace Utility.TaskSystem.Internal
 			valueModel = null;
 			duration = 0;
 			total = default;
+		}
+
+		protected override void OnReset()
+		{
+			base.OnReset();
 			totalY = 0;
 		}
 	}

@@ -14,8 +14,7 @@ namespace Utility.TaskSystem.Internal
         {
             var task = Utility.PoolSystem.SimplePools.Spawn<WaitTaskDoneTask>(null);
             task.m_targetTask = targetTask;
-            // A null target throws here, even though OnUpdate handles a null target.
-            task.m_taskId = targetTask.Id;
+            task.m_taskId = targetTask?.Id ?? default;
             return task;
         }
 
