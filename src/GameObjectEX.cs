@@ -21,8 +21,7 @@ namespace Utility
 			if (go == null) return;
 			if (includeChildren)
 			{
-				// Inactive children are skipped, since includeInactive defaults to false.
-				foreach (Transform t in go.GetComponentsInChildren<Transform>())
+				foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
 				{
 					t.gameObject.layer = layer;
 				}

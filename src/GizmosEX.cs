@@ -150,6 +150,9 @@ namespace Utility
 
 		public static void DrawText(Vector3 position, string text)
 		{
+#if UNITY_EDITOR
+			UnityEditor.Handles.Label(position, text, TextStyle);
+#endif
 		}
 		#endregion
 

@@ -42,9 +42,9 @@ namespace Utility
 
 			return new Vector2(x, y);
 		}
-		public static Vector2 Rotate(this Vector2 vec, Rotation4 rot) => vec.Rotate(rot.Angle * Mathf.Deg2Rad);
-		public static Vector2 Rotate(this Vector2 vec, Rotation6 rot) => vec.Rotate(rot.Angle * Mathf.Deg2Rad);
-		public static Vector2 Rotate(this Vector2 vec, Rotation8 rot) => vec.Rotate(rot.Angle * Mathf.Deg2Rad);
+		public static Vector2 Rotate(this Vector2 vec, Rotation4 rot) => vec.Rotate(-rot.Angle * Mathf.Deg2Rad);
+		public static Vector2 Rotate(this Vector2 vec, Rotation6 rot) => vec.Rotate(-rot.Angle * Mathf.Deg2Rad);
+		public static Vector2 Rotate(this Vector2 vec, Rotation8 rot) => vec.Rotate(-rot.Angle * Mathf.Deg2Rad);
 
 		/// <summary>
 		/// The same bounds apply to both axes.

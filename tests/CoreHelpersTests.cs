@@ -303,6 +303,7 @@ public class CoreHelpersTests
         Near(new Vector2(-1, 0), x.Rotate(new Rotation4(2)));
         Near(new Vector2(-1, 0), x.Rotate(new Rotation6(3)));
         Near(new Vector2(-1, 0), x.Rotate(new Rotation8(4)));
+        Near(x, Vector2.up.Rotate(new Rotation4(1)));
         Assert.Equal(90f, new Vector2(0, 1).AngleTo(new Vector2(1, 0)), 3);
     }
 

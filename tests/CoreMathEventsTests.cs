@@ -49,6 +49,8 @@ public class CoreMathEventsTests
         Assert.Equal(new[] { 12.5f, 10f }, s);
         MathUtility.Divide(30, new[] { new SizeConstrain(preferred: 5), new SizeConstrain(0, 10, 5) }, s);
         Assert.Equal(new[] { 25f, 5f }, s);
+        MathUtility.Divide(60, new[] { new SizeConstrain(0, 10), new SizeConstrain(0, 100) }, s);
+        Assert.Equal(new[] { 10f, 50f }, s);
         Assert.Throws<ArgumentOutOfRangeException>(() => MathUtility.Divide(-1, c, s));
 
         Assert.Equal(0b1010_0011, 0b1010_0000.SetBits(0, 4, 0b0011));
@@ -56,6 +58,9 @@ public class CoreMathEventsTests
         Assert.Equal(0b000100, 0b100000.RotateLeft(2, 4, 1));
         Assert.Equal(32, (-1).CountBits());
         Assert.True(4.CheckBit(1, false));
+        Assert.True(int.MinValue.CheckBit(31));
+        Assert.Equal(-1, BitOperation.CreateMask(0, 32));
+        Assert.Equal(0x40000000, int.MinValue.RotateRight(24, 8, 1));
     }
 
     [Fact] // job 14
@@ -112,6 +117,8 @@ public class CoreMathEventsTests
         }
     }
 
+    class Counting : IRandomSource { public int n; public double Sample() => n++ * 0.618 % 1; }
+
     [Fact] // job 15: rules
     public void RandomRules()
     {
@@ -132,6 +139,9 @@ public class CoreMathEventsTests
         var all = new List<int>();
         rnd.GetCombination_Int(1, 3, 9, all);
         Assert.Equal(new[] { 1, 2, 3 }, all.OrderBy(v => v));
+        var counting = new Counting();
+        counting.GetCombination_Int(0, 1_000_000, 3, all);
+        Assert.Equal(3, counting.n);
 
         var part = Enumerable.Range(0, 6).ToList();
         rnd.Shuffle(part, 2, 3);
@@ -182,6 +192,20 @@ public class CoreMathEventsTests
         pooled.Invoke();
         Assert.Equal(8, calls);
         Assert.True(pooled.HasListener);
+
+        Action boom = () => throw new InvalidOperationException();
+        var risky = new EventX();
+        risky.Add(boom);
+        Assert.Throws<InvalidOperationException>(risky.Invoke);
+        risky.Remove(boom);
+        Assert.False(risky.HasListener);
+        risky.Add(risky.Clear);
+        risky.Add(plain);
+        risky.Invoke();
+        Assert.False(risky.HasListener);
+        evt.Add(s => { if (s == "n") { evt.Invoke("m"); evt.Add(plain); } });
+        evt.Invoke("n");
+        Assert.Equal(11, calls);
     }
 
     [Fact] // job 17
@@ -202,6 +226,11 @@ public class CoreMathEventsTests
         Assert.Equal(2, hits);
         Assert.False(observer.HasValue);
         Assert.Throws<Exception>(() => observer.Value);
+        var old = new Notifier<int>();
+        observer.AttachTo(old);
+        observer.AttachTo(notifier);
+        old.SetValue(4);
+        Assert.Equal(2, hits);
     }
 
     [Fact] // job 17: groups and rules
@@ -226,6 +255,9 @@ public class CoreMathEventsTests
         multi.AttachTo(second);
         multi.DetachAll();
         Assert.False(((IObserver)multi).IsAttached);
+        multi.E_OnNotify.Add(_ => hits++);
+        multi.Dispose();
+        Assert.False(multi.E_OnNotify.HasListener);
 
         notifiers.RemoveNotifier(n);
         Assert.False(watching.IsAttached);
@@ -283,6 +315,8 @@ public class CoreMathEventsTests
         pairs.SetValue(loaded, pairs.GetValue(dict));
         ((ISerializationCallbackReceiver)loaded).OnAfterDeserialize();
         Assert.Equal(dict, loaded);
+        var byCell = new SerializableDictionary<Vector2Int, int> { [new Vector2Int(1, 2)] = 7 };
+        Assert.Equal(byCell, JsonUtility.FromJson(JsonUtility.ToJson(byCell), byCell.GetType()));
     }
 
     [Fact] // job 19: rules
@@ -306,6 +340,9 @@ public class CoreMathEventsTests
 
         Assert.Null((int?)default(NullableInt));
         Assert.Throws<InvalidOperationException>(() => default(NullableBool).Value);
+        Assert.Equal(new NullableInt(3), new NullableInt(3));
+        Assert.Equal(new NullableFloat(1.5f), new NullableFloat(1.5f));
+        Assert.Equal(new NullableBool(true), new NullableBool(true));
     }
 
     [Fact] // job 20

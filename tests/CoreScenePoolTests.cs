@@ -64,6 +64,10 @@ public class CoreScenePoolTests
         child.ResetToParent(parent.transform, false);
         Assert.Null(child.parent);
         Near(new Vector3(10, 0, 0), child.position);
+        child.SetParent(parent.transform);
+        child.gameObject.SetActive(false);
+        parent.SetLayer(3);
+        Assert.Equal(3, child.gameObject.layer);
 
         EngineHost.GizmoDraws.Clear();
         GizmosEX.DrawWireCube(3, 1, 0, 2, 0, 2);
@@ -71,6 +75,8 @@ public class CoreScenePoolTests
         Near(new Vector3(2, 2, 2), EngineHost.GizmoDraws[0].B);
         GizmosEX.DrawPolygon(Vector3.zero, 4, 1, Vector3.up, Vector3.forward);
         Assert.Equal(5, EngineHost.GizmoDraws.Count);
+        GizmosEX.DrawText(Vector3.one, "t");
+        Assert.Equal("t", EngineHost.GizmoDraws[5].Text);
     }
 
     class Item : PoolItem

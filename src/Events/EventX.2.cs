@@ -55,25 +55,34 @@ namespace Utility.Events
             if (listeners.Count == 0)
                 return;
 
+            // A nested Invoke leaves the queued changes to the outer one, still in its foreach.
+            var nested = isInvoking;
             PreInvoke();
 
-            foreach (var del in listeners)
+            try
             {
-                var tempDel = del.del;
+                foreach (var del in listeners)
+                {
+                    var tempDel = del.del;
 
-                // The two delegate types are distinct, so an Action can never be handled as
-                // Action<T0>.
-                if (tempDel is Action)
-                {
-                    ((Action) tempDel).Invoke();
-                }
-                else if (tempDel is Action<T0>)
-                {
-                    ((Action<T0>) tempDel).Invoke(t0);
+                    // The two delegate types are distinct, so an Action can never be handled as
+                    // Action<T0>.
+                    if (tempDel is Action)
+                    {
+                        ((Action) tempDel).Invoke();
+                    }
+                    else if (tempDel is Action<T0>)
+                    {
+                        ((Action<T0>) tempDel).Invoke(t0);
+                    }
                 }
             }
-
-            PostInvoke();
+            finally
+            {
+                // A listener that throws still ends the invoke; the exception reaches the caller.
+                if (!nested)
+                    PostInvoke();
+            }
         }
     }
 }

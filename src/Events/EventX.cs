@@ -41,16 +41,23 @@ namespace Utility.Events
             if (listeners.Count == 0)
                 return;
 
+            // A nested Invoke leaves the queued changes to the outer one, still in its foreach.
+            var nested = isInvoking;
             PreInvoke();
 
-            // If a listener throws, PostInvoke is skipped, so isInvoking stays true and later
-            // changes stay queued.
-            foreach (var del in listeners)
+            try
             {
-                ((Action) del.del).Invoke();
+                foreach (var del in listeners)
+                {
+                    ((Action) del.del).Invoke();
+                }
             }
-
-            PostInvoke();
+            finally
+            {
+                // A listener that throws still ends the invoke; the exception reaches the caller.
+                if (!nested)
+                    PostInvoke();
+            }
         }
     }
 }

@@ -105,6 +105,9 @@ namespace Utility.Events
                         case Operations.Remove:
                             _Remove(op.del);
                             break;
+                        case Operations.Clear:
+                            listeners.Clear();
+                            break;
                     }
                 }
 
@@ -112,8 +115,16 @@ namespace Utility.Events
             }
         }
 
+        /// <summary>
+        /// While listeners run, the clear is queued like a remove.
+        /// </summary>
         public virtual void Clear()
         {
+            if (isInvoking)
+            {
+                m_queuedOps.Add(new Operation() {operation = Operations.Clear});
+                return;
+            }
             listeners.Clear();
             m_queuedOps.Clear();
         }
@@ -152,7 +163,7 @@ namespace Utility.Events
 
         protected enum Operations
         {
-            None, Add, Remove
+            None, Add, Remove, Clear
         }
 
         protected struct Operation

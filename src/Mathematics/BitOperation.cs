@@ -4,12 +4,12 @@ namespace Utility.Mathematics
     {
         /// <summary>
         /// Builds length one-bits shifted to startPos, e.g. (2, 3) gives 0b11100 = 28. Shift
-        /// operators bind looser than "-", so this is ((1 &lt;&lt; length) - 1) &lt;&lt; startPos.
-        /// C# masks shift counts to 5 bits, so a length of 32 gives 0.
+        /// operators bind looser than "-", so this is ((1 &lt;&lt; length) - 1) &lt;&lt; startPos,
+        /// done in long so that a length of 32 gives all ones.
         /// </summary>
         public static int CreateMask(int startPos, int length)
         {
-            return (1 << length) - 1 << startPos;
+            return (int)((1L << length) - 1 << startPos);
         }
 
         public static string ToBitString(this int x)
@@ -59,12 +59,9 @@ namespace Utility.Mathematics
             return x & CreateMask(startPos, length);
         }
 
-        /// <summary>
-        /// This uses "&gt; 0", so bit 31 reads as false because the masked value is negative.
-        /// </summary>
         public static bool CheckBit(this int x, int pos)
         {
-            return TakeBit(x, pos) > 0;
+            return TakeBit(x, pos) != 0;
         }
 
         public static bool CheckBit(this int x,int pos,bool bit)
@@ -75,15 +72,15 @@ namespace Utility.Mathematics
 
         /// <summary>
         /// The rotation stays inside the field, e.g. a 4-bit field 0b0001 rotated right by 1
-        /// becomes 0b1000. "&gt;&gt;" is arithmetic, so a field that reaches bit 31 carries the
-        /// sign in. A length of 0 throws DivideByZeroException at the "%".
+        /// becomes 0b1000. The field shifts right as unsigned, so a field that reaches bit 31
+        /// takes no sign in. A length of 0 throws DivideByZeroException at the "%".
         /// </summary>
         public static int RotateRight(this int x, int startPos, int length, int count)
         {
             count %= length;
             int mask = CreateMask(startPos, length);
             int modX = x & mask;
-            modX = ((modX >> count) | (modX << (length - count))) & mask;
+            modX = ((int)((uint)modX >> count) | (modX << (length - count))) & mask;
             x &= ~mask;
             return x | modX;
         }
@@ -93,7 +90,7 @@ namespace Utility.Mathematics
             count %= length;
             int mask = CreateMask(startPos, length);
             int modX = x & mask;
-            modX = ((modX << count) | (modX >> (length - count))) & mask;
+            modX = ((modX << count) | (int)((uint)modX >> (length - count))) & mask;
             x &= ~mask;
             return x | modX;
         }

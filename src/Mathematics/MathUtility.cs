@@ -190,8 +190,26 @@ namespace Utility.Mathematics
 
             {
                 // Here preferredSum <= value <= totalMaxSum. Preferred slots stay at preferred,
-                // and each other slot gets the same extra amount on top of its min.
+                // and each other slot gets the same extra amount on top of its min, capped at its
+                // max. What capped slots cannot take goes to the others, so the amount is raised
+                // until no more slots reach their max.
                 var ratio = (value - preferredSum) / (constrains.Count - preferredCount);
+                for (int capped = 0, last = -1; capped > last;)
+                {
+                    last = capped;
+                    capped = 0;
+                    var left = value - preferredSum;
+                    for (var i = 0; i < constrains.Count; i++)
+                    {
+                        var constrain = constrains[i];
+                        if (constrain.preferred == null && constrain.max - constrain.min < ratio)
+                        {
+                            left -= constrain.max - constrain.min;
+                            capped++;
+                        }
+                    }
+                    ratio = left / (constrains.Count - preferredCount - capped);
+                }
                 for (var i = 0; i < constrains.Count; i++)
                 {
                     var constrain = constrains[i];
@@ -201,7 +219,7 @@ namespace Utility.Mathematics
                     }
                     else
                     {
-                        result[i] = constrain.min + ratio;
+                        result[i] = Math.Min(constrain.min + ratio, constrain.max);
                     }
                 }
             }

@@ -28,13 +28,14 @@ namespace Utility.ObserverPattern
         bool IObserver.IsAttached => m_notifiers.Count > 0;
 
         /// <summary>
-        /// On despawn it detaches from every notifier so a pooled object is not notified after
-        /// reuse.
+        /// On despawn it detaches from every notifier and clears its listeners, so a pooled object
+        /// is not notified after reuse and does not call the old handlers.
         /// </summary>
         protected override void OnDespawn(PoolEventContext context)
         {
             base.OnDespawn(context);
             DetachAll();
+            E_OnNotify.Clear();
         }
 
         private readonly HashSet<INotifier> m_notifiers = new HashSet<INotifier>();

@@ -23,7 +23,7 @@ namespace Utility.ObserverPattern
             if (observer != null)
             {
                 // The observer is told first, then added. An Observer that is already attached
-                // elsewhere just takes this notifier as its Notifier.
+                // elsewhere detaches from there and takes this notifier as its Notifier.
                 observer.OnAttach(this);
                 m_observers.Add(observer);
             }

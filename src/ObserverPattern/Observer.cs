@@ -20,8 +20,7 @@ namespace Utility.ObserverPattern
         public INotifier? Notifier { get; private set; }
 
         /// <summary>
-        /// Holds one notifier at most. Attaching to another replaces the reference without
-        /// detaching from the old one.
+        /// Holds one notifier at most. Attaching to another detaches from the old one first.
         /// </summary>
         public bool IsAttached => this.Notifier != null;
 
@@ -33,6 +32,7 @@ namespace Utility.ObserverPattern
 
         void IObserver.OnAttach(INotifier notifier)
         {
+            Detach();
             this.Notifier = notifier;
         }
         void IObserver.OnDetach(INotifier notifier)

@@ -96,9 +96,9 @@ namespace Utility.Random
             int seqCap = 1 + max - min;
             count = count.Clamp(0, seqCap, ClampTypes.Trim);
             // When more than half the range is wanted, rejection sampling would repeat often, so
-            // the choice here is a concern for whoever changes it.
+            // the whole range is shuffled instead; fewer values are drawn with repeats rejected.
             var half = count * 2 > seqCap;
-            if (half)
+            if (!half)
             {
                 using var buffer = Buffers.SpawnList<int>();
                 for (int i = 0; i < count; ++i)

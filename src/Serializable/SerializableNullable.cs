@@ -50,8 +50,9 @@ namespace Utility.Serializable
 
 		public override bool Equals(object obj)
 		{
-			// A valueless instance equals only null; otherwise compares to a boxed int, so another
-			// NullableInt never compares equal.
+			// Another NullableInt compares by its value. A valueless instance equals only null (or a
+			// valueless wrapper); otherwise compares to a boxed int.
+			if(obj is NullableInt other) obj = other.hasValue ? (object)other.value : null;
 			if(!hasValue) return obj == null;
 			if(obj == null) return false;
 			return value.Equals(obj);
@@ -126,9 +127,11 @@ namespace Utility.Serializable
 
 		public override bool Equals(object obj)
 		{
+			if(obj is NullableFloat other) obj = other.hasValue ? (object)other.value : null;
 			if(!hasValue) return obj == null;
 			if(obj == null) return false;
-			// Compares against a boxed float; a boxed NullableFloat or double is never equal.
+			// Compares against a boxed float (or another wrapper's value); a boxed double is never
+			// equal.
 			return value.Equals(obj);
 		}
 
@@ -200,9 +203,10 @@ namespace Utility.Serializable
 
 		public override bool Equals(object obj)
 		{
+			if(obj is NullableBool other) obj = other.hasValue ? (object)other.value : null;
 			if(!hasValue) return obj == null;
 			if(obj == null) return false;
-			// Equal only to a boxed bool of the same value, or to null when unset.
+			// Equal only to a boxed bool (or a wrapper) of the same value, or to null when unset.
 			return value.Equals(obj);
 		}
 

@@ -37,7 +37,7 @@ namespace UnityEngine
         /// <summary>Each Graphics.DrawMeshInstanced call, in order; the host may Clear it.</summary>
         public static readonly List<InstancedDraw> InstancedDraws = new List<InstancedDraw>();
 
-        /// <summary>Each Gizmos.DrawLine and DrawWireCube call, in order; the host may Clear it.</summary>
+        /// <summary>Each Gizmos.DrawLine, DrawWireCube and Handles.Label call, in order; the host may Clear it.</summary>
         public static readonly List<GizmoDraw> GizmoDraws = new List<GizmoDraw>();
     }
 }

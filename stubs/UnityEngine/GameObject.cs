@@ -69,20 +69,23 @@ namespace UnityEngine
         }
 
         /// <summary>This GameObject's components and its descendants', depth first, active ones only.</summary>
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        /// <summary>As above; includeInactive also takes those on inactive GameObjects.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            CollectInChildren(list);
+            CollectInChildren(list, includeInactive);
             return list.ToArray();
         }
 
-        void CollectInChildren<T>(List<T> list)
+        void CollectInChildren<T>(List<T> list, bool includeInactive)
         {
-            if (!activeInHierarchy) return;
+            if (!includeInactive && !activeInHierarchy) return;
             foreach (var c in m_components)
                 if (c is T t && !c.m_destroyed) list.Add(t);
             foreach (var child in transform.m_children)
-                child.m_gameObject.CollectInChildren(list);
+                child.m_gameObject.CollectInChildren(list, includeInactive);
         }
 
         /// <summary>Runs Awake on each behaviour here and below that has not had it, if active.</summary>

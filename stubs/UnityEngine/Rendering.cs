@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (a host these machines lack): the drawing types. Nothing is
-// rendered: Gizmos and Graphics record each call in EngineHost so a caller can see what was drawn.
+// rendered: Gizmos, Graphics and the editor's Handles.Label record each call in EngineHost so a
+// caller can see what was drawn.
 using System;
 using UnityEngine.Rendering;
 
@@ -38,13 +39,25 @@ namespace UnityEngine
     }
 
     /// <summary>One Gizmos call: A and B are (from, to) for DrawLine and (center, size) for DrawWireCube,
-    /// given in the space of Matrix, the Gizmos.matrix at the time of the call.</summary>
-    public sealed record GizmoDraw(string Shape, Vector3 A, Vector3 B, Matrix4x4 Matrix);
+    /// given in the space of Matrix, the Gizmos.matrix at the time of the call. A Handles.Label call
+    /// has its position in A and its Text.</summary>
+    public sealed record GizmoDraw(string Shape, Vector3 A, Vector3 B, Matrix4x4 Matrix, string Text = null);
 
     /// <summary>One Graphics.DrawMeshInstanced call; Matrices holds the Count instances drawn.</summary>
     public sealed record InstancedDraw(Mesh Mesh, int SubmeshIndex, Material Material, Matrix4x4[] Matrices,
         int Count, MaterialPropertyBlock Properties, ShadowCastingMode CastShadows, bool ReceiveShadows,
         int Layer, Camera Camera, LightProbeUsage LightProbeUsage, LightProbeProxyVolume LightProbeProxyVolume);
+}
+
+namespace UnityEditor
+{
+    using UnityEngine;
+
+    public static class Handles
+    {
+        public static void Label(Vector3 position, string text, GUIStyle style) =>
+            EngineHost.GizmoDraws.Add(new GizmoDraw("Label", position, default, Matrix4x4.identity, text));
+    }
 }
 
 namespace UnityEngine.Rendering
