@@ -40,6 +40,11 @@ namespace UnityEngine
                 return p;
             }
 
+            /// <summary>A type with the callbacks is saved by its fields even when it is a collection.</summary>
+            protected override JsonContract CreateContract(Type objectType) =>
+                typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType)
+                    ? CreateObjectContract(objectType) : base.CreateContract(objectType);
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var c = base.CreateObjectContract(objectType);
