@@ -105,6 +105,7 @@ public class DataTests
         Assert.Equal((Data)1, DataCombinerCenter.Get(DataBuiltin.DataCombiners.Override)(1, Data.Null));
         Assert.Equal((Data)1, DataCombinerCenter.Get(DataBuiltin.DataCombiners.None)(1, 2));
         Assert.Equal((Data)true, DataCombinerCenter.Get(DataBuiltin.DataCombiners.Xor)(true, false));
+        Assert.Equal((Data)new IntTuple4(1, 2, 3, 4), DataCombinerCenter.Get(DataBuiltin.DataCombiners.Multiply)(Data.Null, new IntTuple4(1, 2, 3, 4)));
         Assert.Null(DataCombinerCenter.Get("Unknown"));
     }
 

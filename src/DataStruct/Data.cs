@@ -1414,19 +1414,19 @@ namespace Utility.DataStruct {
         /// a number presumably becomes float-based. Tuple times tuple throws.
         /// </summary>
         public static Data Multiply(Data a, Data b) {
-            if (a.IsNull && b.IsNull) return Null;
+            a.AssertIsType(Types.Number, Types.IntTuple4, Types.FloatTuple4, true);
+            b.AssertIsType(Types.Number, Types.IntTuple4, Types.FloatTuple4, true);
+            if (TakeNullResult(a, b, out var result)) return result;
 
             if (a.IsNumber) {
                 double val0 = a.value.v_double;
                 if (b.IsNumber) return val0 * b.value.v_double;
                 if (b.IsIntTuple4) return (float)val0 * b.value.v_int4;
                 if (b.IsFloatTuple4) return (float)val0 * b.value.v_float4;
-                if (b.IsNull) return a;
             } else if (b.IsNumber) {
                 double val1 = b.value.v_double;
                 if (a.IsIntTuple4) return (float)val1 * a.value.v_int4;
                 if (a.IsFloatTuple4) return (float)val1 * a.value.v_float4;
-                if (a.IsNull) return b;
             }
 
             throw InvalidOperationException(nameof(Multiply), a, b);
