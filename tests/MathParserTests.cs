@@ -33,6 +33,10 @@ public class MathParserTests
         Assert.Equal((Data)"ab", Eval("\"a\"+\"b\""));
         Assert.Equal((Data)20, Eval("a[1]*2", ("a", Data.New(new[] { 5, 10 }))));
         Assert.Equal((Data)8, Eval("Total+Energy+Maximum", ("Total", 1), ("Energy", 3), ("Maximum", 4)));
+        Assert.Equal((Data)7, Eval("Avg(7,7,7,7,7,7)"));
+        Assert.Equal((Data)3, Eval("Floor(Log10(1000))"));
+        Assert.Equal((Data)"(hi!", Eval("\"(\"+name+\"!\"", ("name", "hi")));
+        Assert.Equal((Data)(-3), Eval("-(a+b)", ("a", 1), ("b", 2)));
     }
 
     [Fact]

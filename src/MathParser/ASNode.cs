@@ -581,7 +581,7 @@ namespace Utility.MathParser
         private ASNode ComplexOperatorSyntax()
         {
             string name = syntaxContext.name;
-            if (name == "(") //左括号处理
+            if (name == "(" && !syntaxContext.isString) //左括号处理
             {
                 NextToken();
                 ASNode result = TernaryOperatorSyntax();
@@ -593,7 +593,7 @@ namespace Utility.MathParser
                 return result;
             }
 
-            if (name == "-" || name == "!" || name == "~")//一元表达式取反
+            if ((name == "-" || name == "!" || name == "~") && !syntaxContext.isString)//一元表达式取反
             {
                 NextToken(); //预读取下一个token
                 ASNode next = ComplexOperatorSyntax();//和上一层同一级会返回上一层的右值
@@ -601,9 +601,9 @@ namespace Utility.MathParser
                 name = (name == "-") ? "Neg" : name;
                 ASNode resultNode = SpawnNode();
                 resultNode.Init(name, ASTreeUtility.Get(name));//一元操作符(默认为数值一元操作0元素默认)
-                // Unary operands must match the operator's target kind exactly, again skipping
+                // Unary operands must share a kind with the operator's target kind, again skipping
                 // variables.
-                if (resultNode.TargetType != next.OpType && next.NodeType != ASNode.NodeTypes.Variable)
+                if ((resultNode.TargetType & next.OpType) == 0 && next.NodeType != ASNode.NodeTypes.Variable)
                 {
                     throw new Exception("类型匹配错误");
                 }

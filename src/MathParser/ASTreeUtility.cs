@@ -82,7 +82,7 @@ namespace Utility.MathParser
             Add(new Op("Neg", 1, false, values => -values[0].AsDouble(), type: OpType.Algo));
             Add(new Op("LogE", 1, false, values => Math.Log(values[0].AsDouble(), Math.E), paramCount: 1));
             Add(new Op("Log2", 1, false, values => Math.Log(values[0].AsDouble(), 2), paramCount: 1));
-            Add(new Op("Log10", 1, false, values => Math.Log(values[0].AsDouble(), 10), paramCount: 1));
+            Add(new Op("Log10", 1, false, values => Math.Log10(values[0].AsDouble()), paramCount: 1));
             Add(new Op("Log", 1, false, values => Math.Log(values[0].AsDouble(), values[1].AsDouble()), paramCount: 2));
             // A paramCount of int.MaxValue marks a function that takes any number of arguments.
             Add(new Op("Min", 1, false, Min, paramCount: int.MaxValue));
@@ -132,17 +132,15 @@ namespace Utility.MathParser
                 double v2 = values[2].AsDouble();
                 return v1 == 0 ? v2 : v0 / v1;
             }
-            // Each value is divided by the count before it is summed rather than summing first,
-            // e.g. Avg(2, 4) is 1 + 2 = 3.
             Data Avg(List<Data> values)
             {
                 double avg = 0;
                 for (int i = 0, length = values.Count; i < length; i++)
                 {
                     double value = values[i].AsDouble();
-                    avg += value / length;
+                    avg += value;
                 }
-                return avg;
+                return avg / values.Count;
             }
             // Min and Max read values[0] up front, so they throw on an empty argument list.
             Data Min(List<Data> values)
