@@ -1,3 +1,4 @@
+using NPOI.XSSF.UserModel;
 using Utility.DataStruct;
 using Utility.ExcelTools;
 using Xunit;
@@ -8,12 +9,12 @@ public class ExcelTests
 {
     static string TempFile(string name) => Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
 
-    static ExcelObject Monsters(string path, int firstDataRowNum = 1)
+    static ExcelObject Monsters(string path, int firstDataRowNum = 1, bool hp = true)
     {
         var setting = new ExcelObject.Setting(path) { firstDataRowNum = firstDataRowNum };
         setting.SetIdColumn("Id");
         setting.AddColumn("Name");
-        setting.AddColumn("Hp", Types.Number, 50);
+        if (hp) setting.AddColumn("Hp", Types.Number, 50);
         return new ExcelObject(setting);
     }
 
@@ -57,7 +58,8 @@ public class ExcelTests
         Assert.Contains("cannot find column: Mp", log.ToString());
     }
 
-    // Data rows start at firstDataRowNum when written; Edit mode drops rows past the new last one.
+    // Data rows start at firstDataRowNum when written; Edit mode keeps each remaining id in its
+    // own row (with cells outside the setting), drops rows of removed ids, appends new ids.
     [Fact]
     public void Excel_EditModeRewritesRowsFromFirstDataRow()
     {
@@ -66,16 +68,36 @@ public class ExcelTests
         for (var i = 1; i <= 5; i++) writer.AddItem("m" + i)["Hp"] = i;
         writer.WriteFile(true);
 
-        var editor = Monsters(path, firstDataRowNum: 2);
+        var editor = Monsters(path, firstDataRowNum: 2, hp: false);
         editor.ReadFile();
         Assert.Equal(5, editor.ItemCount);
+        Assert.True(editor.RemoveItem("m2"));
         Assert.True(editor.RemoveItem("m3"));
+        editor.AddItem("m6")["Name"] = "new";
         editor.WriteFile();
 
         var reader = Monsters(path, firstDataRowNum: 2);
         reader.ReadFile();
-        Assert.Equal(new[] { "m1", "m2", "m4", "m5" }, reader.RowItems.Keys.ToArray());
-        Assert.Equal((Data)5, reader.GetItem("m5")["Hp"]);
+        Assert.Equal(new[] { "m1", "m4", "m5", "m6" }, reader.RowItems.Keys.ToArray());
+        Assert.Equal(new Data[] { 1, 4, 5, 50 }, reader.RowItems.Values.Select(item => item["Hp"]).ToArray());
+
+        // A header below a title row: new columns go after the header row's last cell.
+        path = TempFile("titled.xlsx");
+        var title = new ExcelObject.Setting(path);
+        title.SetIdColumn("Title");
+        new ExcelObject(title).WriteFile(true);
+        var setting = new ExcelObject.Setting(path) { headerRowNum = 1, firstDataRowNum = 2 };
+        setting.SetIdColumn("Id");
+        setting.AddColumn("A");
+        var sheet = new ExcelObject(setting);
+        sheet.AddItem("x")["A"] = "a1";
+        sheet.WriteFile();
+        setting.AddColumn("C");
+        sheet.ReadFile();
+        sheet.GetItem("x")["C"] = "c1";
+        sheet.WriteFile();
+        sheet.ReadFile();
+        Assert.Equal(new Data[] { "a1", "c1" }, new[] { sheet.GetItem("x")["A"], sheet.GetItem("x")["C"] });
     }
 
     [Fact]
@@ -95,5 +117,20 @@ public class ExcelTests
         repeated.AddColumn("Name");
         repeated.AddColumn("Name");
         Assert.ThrowsAny<Exception>(() => new ExcelObject(repeated).ReadFile());
+
+        Assert.True(ExcelUtility.IsExcelFilePath("a.XLSX"));
+        // A header row with a missing cell (the file made directly): the gap is skipped.
+        var book = new XSSFWorkbook();
+        var sheet = book.CreateSheet();
+        for (var r = 0; r < 2; r++)
+        {
+            sheet.CreateRow(r).CreateCell(0).SetCellValue(r == 0 ? "Id" : "x");
+            sheet.GetRow(r).CreateCell(2).SetCellValue(r == 0 ? "B" : "b");
+        }
+        path = TempFile("gap.xlsx");
+        using (var fs = File.Create(path)) book.Write(fs);
+        var gap = new ExcelObject(path);
+        gap.ReadFile();
+        Assert.Equal((Data)"b", gap.GetItem("x")["B"]);
     }
 }

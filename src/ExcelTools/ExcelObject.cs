@@ -221,7 +221,7 @@ namespace Utility.ExcelTools
                 }
 
                 // Read needs the id column to key every row; Override and Edit instead place a new
-                // id column after the last used cell of the first sheet row, or at column 0 on an
+                // id column after the last used cell of the header row, or at column 0 on an
                 // empty sheet.
                 if (context.idColumn == null)
                 {
@@ -231,10 +231,9 @@ namespace Utility.ExcelTools
                     }
                     else if (opType == OperationTypes.Override || opType == OperationTypes.Edit)
                     {
-                        var firstRow = sheet.GetRow(sheet.FirstRowNum);
                         context.idColumn = new IdColumnData(setting.idColumnSetting)
                         {
-                            index = firstRow?.LastCellNum ?? 0,
+                            index = headerRow?.LastCellNum ?? 0,
                         };
                     }
                 }
@@ -254,9 +253,8 @@ namespace Utility.ExcelTools
                     // Missing data columns are appended to the right of both the id column and the
                     // existing cells. Example: id at 3 and LastCellNum 6 gives num = max(4, 6) =
                     // 6, so new columns take 6, 7 and so on.
-                    var firstRow = sheet.GetRow(sheet.FirstRowNum);
                     var num = (context.idColumn?.index ?? 0) + 1;
-                    var lastCell = (firstRow?.LastCellNum ?? 1);
+                    var lastCell = (headerRow?.LastCellNum ?? 1);
                     num = Math.Max(num, lastCell);
 
                     foreach (var column in context.columns.Values)
@@ -359,10 +357,10 @@ namespace Utility.ExcelTools
             var header = workbook.GetSheetAt(0).GetRow(0);
             setting.SetIdColumn(header.GetCell(header.FirstCellNum).StringCellValue);
             // The loop stops before LastCellNum, which is one past the last cell; a missing header
-            // cell inside the range makes GetCell return null.
+            // cell inside the range makes GetCell return null, which is skipped like a blank one.
             for (int i = header.FirstCellNum + 1; i < header.LastCellNum; i++)
             {
-                if (!StringEX.IsNullOrWhiteSpace(header.GetCell(i).StringCellValue))
+                if (!StringEX.IsNullOrWhiteSpace(header.GetCell(i)?.StringCellValue))
                     setting.AddColumn(header.GetCell(i).StringCellValue);
             }
 
@@ -615,11 +613,22 @@ namespace Utility.ExcelTools
                 }
 
                 //数据
-                var rowIndex = context.setting.firstDataRowNum;
+                // Ids that stay are written back into their own rows, rows of removed ids go, and
+                // new ids follow the last row.
+                var rows = new Dictionary<string, IRow>();
+                for (int i = sheet.LastRowNum; i >= context.setting.firstDataRowNum; i--)
+                {
+                    var row = sheet.GetRow(i);
+                    var id = row?.GetCell(context.idColumn.index)?.ToString();
+                    if (StringEX.IsNullOrWhiteSpace(id)) continue;
+                    if (m_rowItems.ContainsKey(id)) rows[id] = row;
+                    else sheet.RemoveRow(row);
+                }
+                var rowIndex = Math.Max(context.setting.firstDataRowNum, sheet.LastRowNum + 1);
 
                 foreach (var rowItem in m_rowItems.Values)
                 {
-                    var row = GetOrCreateRow(sheet, rowIndex++);
+                    if (!rows.TryGetValue(rowItem.id, out var row)) row = sheet.CreateRow(rowIndex++);
                     {
                         var cell = GetOrCreateCell(row, context.idColumn.index);
                         cell.SetCellValue(rowItem.id);
@@ -654,13 +663,6 @@ namespace Utility.ExcelTools
                             }
                         }
                     }
-                }
-
-                // Rows past the last written one are stale in Edit mode and are removed.
-                for (int i = sheet.LastRowNum; i >= rowIndex; i--)
-                {
-                    var row = sheet.GetRow(i);
-                    if (row != null) sheet.RemoveRow(row);
                 }
 
                 // Writing the whole workbook to the truncated stream replaces the file in both

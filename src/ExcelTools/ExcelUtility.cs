@@ -10,9 +10,7 @@ namespace Utility.ExcelTools
         /// </summary>
         public static bool IsExcelFilePath(string path)
         {
-            // The check is case-sensitive, while the workbook loaders lower-case the extension
-            // first.
-            return path.EndsWith(".xlsx") || path.EndsWith(".xls");
+            return path.EndsWith(".xlsx", System.StringComparison.OrdinalIgnoreCase) || path.EndsWith(".xls", System.StringComparison.OrdinalIgnoreCase);
         }
     }
 }
