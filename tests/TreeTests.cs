@@ -28,6 +28,7 @@ public class KNode : TreeNode_CreatorDict<KNode>, ITreeNode_TransferData
 }
 public class KTree : BaseTree_Dict<KNode> { }
 public class ONode : TreeNode_CreatorOrderedDict<ONode> { }
+public class BareNode : ITreeNode { public ITreeNode Parent => null; public IReadOnlyCollection<ITreeNode> Children => null; }
 
 public class NodeObj : BaseTreeNodeSettingObject<NodeObj, NodeSet> { public string label; }
 public class NodeSet : BaseTreeNodeSetting<NodeSet, NodeObj> { public string Label => SettingObject.label; }
@@ -164,6 +165,9 @@ public class TreeTests
         Assert.Same(r, c.GetRoot());
         Assert.Equal("r a c b", Names(r.EnumNodes_DFS()));
         Assert.Equal("r a b c", Names(r.EnumNodes_BFS()));
+        var bare = new BareNode(); // no child collection: a leaf
+        Assert.Same(bare, Assert.Single(bare.EnumLeafNodes()));
+        Assert.False(bare.HasChild());
         Assert.Same(r, c.GetPivotNodeTo(b));
         Assert.Same(a, c.GetPivotNodeTo(a));
         Assert.Same(a, c.GetTopChildOfAncestor(r));

@@ -92,8 +92,9 @@ namespace Utility.TreeModel
         }
         public static bool IsLeaf(this ITreeNode node)
         {
-            // Only a count of exactly 0 counts as a leaf. A null node is never a leaf.
-            return node != null && node.GetCount() == 0;
+            // A node with no children counts as a leaf, also when its Children is null (count -1).
+            // A null node is never a leaf.
+            return node != null && node.GetCount() <= 0;
         }
         public static bool IsRoot(this ITreeNode node)
         {
@@ -105,7 +106,7 @@ namespace Utility.TreeModel
         }
         public static bool HasChild(this ITreeNode node)
         {
-            return node != null && node.GetCount() != 0;
+            return node != null && node.GetCount() > 0;
         }
         /// <summary>
         /// Two nodes are in the same tree only when they share a non-null root. A null on either
