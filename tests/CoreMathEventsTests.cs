@@ -231,6 +231,8 @@ public class CoreMathEventsTests
         observer.AttachTo(notifier);
         old.SetValue(4);
         Assert.Equal(2, hits);
+        old.Detach(observer);
+        Assert.Same(notifier, observer.Notifier);
     }
 
     [Fact] // job 17: groups and rules

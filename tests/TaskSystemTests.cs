@@ -108,7 +108,17 @@ public class TaskSystemTests
         Run(Watch(TaskUtility.InvertResult(Aborted()), "invert"), 1);
         Run(Watch(Tasks.WaitTaskDone(null), "none"), 1);
         Assert.Equal(new[] { "3 seq Succeed", "1 delay Failed", "1 stop Failed", "1 invert Failed", "1 none Succeed" }, ends);
+
+        // So does a child or target that ended with an error.
+        Task Erred() { var t = new Erring(); Assert.ThrowsAny<Exception>(() => ((ITaskInternal)t).Update(default)); return t; }
+        ends.Clear();
+        Run(Watch(Tasks.Composite.Parallel(Erred()), "par"), 1);
+        Run(Watch(Erred().DelayStart(0), "delay"), 1);
+        Run(Watch(Erred().StopIf(() => false), "stop"), 1);
+        Assert.Equal(new[] { "1 par Succeed", "1 delay Failed", "1 stop Failed" }, ends);
     }
+
+    class Erring : Task { protected override void OnUpdate(UpdateContext context) => Error("bad"); }
 
     [Fact]
     public void DelayStartHoldsTheTargetBack()

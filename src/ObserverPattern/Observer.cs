@@ -37,7 +37,9 @@ namespace Utility.ObserverPattern
         }
         void IObserver.OnDetach(INotifier notifier)
         {
-            this.Notifier = null;
+            // A notifier it has already left does not take it from the one it is attached to now.
+            if (this.Notifier == notifier)
+                this.Notifier = null;
         }
 
         public EventX<NotifyEventContext> E_OnNotify { get; } = new("OnNotify");

@@ -98,8 +98,8 @@ namespace Utility.TaskSystem
             FailCount = 0;
         }
         /// <summary>
-        /// Succeeded and failed children are counted, and an aborted child counts as failed; any
-        /// other status leaves the counters unchanged.
+        /// Succeeded and failed children are counted, and an aborted or errored child counts as
+        /// failed; any other status leaves the counters unchanged.
         /// </summary>
         protected void RecordSubtask(Task task)
         {
@@ -112,6 +112,7 @@ namespace Utility.TaskSystem
                     break;
                 case TaskStatus.Failed:
                 case TaskStatus.Aborted:
+                case TaskStatus.Error:
                     EndCount++;
                     FailCount++;
                     break;

@@ -252,37 +252,40 @@ namespace Utility.TaskSystem
 
             // spawn lock
             AddDespawnLock();
-
-            // 首次update
-            if (TimeData.Frames == 1)
-            {
-                // Owner and parent are bound only on the first frame; every later update must pass
-                // the same updater and upper task or the task errors out.
-                UpperTask = context.upperTask;
-                TaskUpdater = context.updater;
-                Start();
-            }
-
-            // 参数检查
-            if (context.updater != TaskUpdater)
-                Error("Different updater");
-            if (context.upperTask != UpperTask)
-                Error("Different upper task");
-            
-            // 在此刻执行OnUpdate
             try
             {
-                OnUpdate(context);
+                // 首次update
+                if (TimeData.Frames == 1)
+                {
+                    // Owner and parent are bound only on the first frame; every later update must
+                    // pass the same updater and upper task or the task errors out.
+                    UpperTask = context.upperTask;
+                    TaskUpdater = context.updater;
+                    Start();
+                }
+
+                // 参数检查
+                if (context.updater != TaskUpdater)
+                    Error("Different updater");
+                if (context.upperTask != UpperTask)
+                    Error("Different upper task");
+
+                // 在此刻执行OnUpdate
+                try
+                {
+                    OnUpdate(context);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e);
+                    throw;
+                }
             }
-            catch (Exception e)
+            finally
             {
-                Console.WriteLine(e);
-                throw;
+                // spawn lock, released also when the update throws
+                RemoveDespawnLock();
             }
-
-
-            // spawn lock
-            RemoveDespawnLock();
         }
 
         protected void RestartTarget(Task target)

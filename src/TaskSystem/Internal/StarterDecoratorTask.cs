@@ -20,6 +20,7 @@ namespace Utility.TaskSystem.Internal
                     break;
                 case TaskStatus.Failed:
                 case TaskStatus.Aborted:
+                case TaskStatus.Error:
                     Fail();
                     break;
             }
