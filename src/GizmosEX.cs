@@ -158,8 +158,8 @@ namespace Utility
 
 		#region MatrixScope
 		/// <summary>
-		/// Use with using. The given matrix is applied on top of the current Gizmos.matrix, so
-		/// scopes nest, and Dispose puts back the matrix from before.
+		/// Use with using. The given matrix is applied in the space of the current Gizmos.matrix,
+		/// so scopes nest, and Dispose puts back the matrix from before.
 		/// </summary>
 		public struct MatrixScope : System.IDisposable
 		{
@@ -169,7 +169,7 @@ namespace Utility
 			{
 				var ms = new MatrixScope();
 				ms.oldM = Gizmos.matrix;
-				Gizmos.matrix = matrix* Gizmos.matrix;
+				Gizmos.matrix = Gizmos.matrix * matrix;
 				return ms;
 			}
 

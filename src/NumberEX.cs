@@ -530,8 +530,9 @@ namespace Utility
             if (value < oldMin || oldMax < value) throw new Exception($"Invalid value : {value} in range : {oldMin}-{oldMax}.");
             // The division is done in float, so the position is kept as a fraction before
             // rounding. For value 5 in 0..10 mapped to 0..100, 5/10*100 = 50, giving 50. Only the
-            // scaled offset is rounded, and newMin is added afterward.
-            return (((float)(value - oldMin) / (oldMax - oldMin) * (newMax - newMin))).RoundToInt(roundType) + newMin;
+            // scaled offset is rounded, and newMin is added afterward. An old range of one value
+            // maps to newMin.
+            return ((oldMax == oldMin ? 0 : (float)(value - oldMin) / (oldMax - oldMin) * (newMax - newMin))).RoundToInt(roundType) + newMin;
         }
     }
 }

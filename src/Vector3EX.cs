@@ -74,7 +74,7 @@ namespace Utility
 		{
 			float r = vec.magnitude;
 
-			float theta = Mathf.Acos(vec.z / r);
+			float theta = r == 0 ? 0 : Mathf.Acos(vec.z / r);
 			float phi = Mathf.Atan2(vec.y, vec.x);
 			return new Vector3(r, theta, phi);
 		}

@@ -53,11 +53,9 @@ namespace Utility
             str = str.ToLower();
             
             var match = fullPattern.Match(str);
-            if (match.Success)
+            if (match.Success && int.TryParse(match.Groups["x"].Value, out var x)
+                && int.TryParse(match.Groups["y"].Value, out var y) && int.TryParse(match.Groups["z"].Value, out var z))
             {
-                var x = int.Parse(match.Groups["x"].Value);
-                var y = int.Parse(match.Groups["y"].Value);
-                var z = int.Parse(match.Groups["z"].Value);
                 // Each capture keeps its leading underscore, which is removed here. "v1.2.3_rc_2"
                 // yields the tags "rc" and "2"; a repeated tag is dropped by AddSuffix.
                 var suffix = match.Groups["suffix"].Captures.Cast<Capture>().Select(c => c.Value.Substring(1));

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Utility;
 using Utility.Events;
@@ -149,6 +150,7 @@ public class CoreMathEventsTests
         Assert.Throws<Exception>(() => rnd.Shuffle(part, 3, 2));
         Assert.Equal(-1, rnd.GetIndex_Weighted(new float[0]));
         Assert.Null(rnd.GetItem(new List<string>()));
+        Assert.InRange(Enumerable.Range(0, 200).Average(_ => rnd.LinearWeightedFloat(1, 0, 0, 10)), 0, 5);
     }
 
     [Fact] // job 16
@@ -332,6 +334,13 @@ public class CoreMathEventsTests
         object dec = new SerializableDecimal(1.25m);
         ((ISerializationCallbackReceiver)dec).OnBeforeSerialize();
         ((ISerializationCallbackReceiver)dec).OnAfterDeserialize();
+        Assert.Equal(1.25m, ((SerializableDecimal)dec).Value);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("") { NumberFormat = { NumberDecimalSeparator = "," } };
+        ((ISerializationCallbackReceiver)dec).OnBeforeSerialize();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        ((ISerializationCallbackReceiver)dec).OnAfterDeserialize();
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(1.25m, ((SerializableDecimal)dec).Value);
         object type = new SerializableType(typeof(List<int>));
         ((ISerializationCallbackReceiver)type).OnBeforeSerialize();

@@ -41,6 +41,7 @@ public class CoreScenePoolTests
         pos = pos.Update();
         Object.Destroy(b);
         Assert.Null(pos.Transform);
+        Assert.True(b.IsNull(out _) && !b.NotNull(out _));
         Near(new Vector3(1, 2, 3), pos.Pos);
         Object.Destroy(root);
     }

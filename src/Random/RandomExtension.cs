@@ -501,8 +501,8 @@ namespace Utility.Random
         #region Weighted
 
         /// <summary>
-        /// Returns number in interval [0,1) which is higher when <paramref name="w_0"/> is higher than <paramref name="w_1"/>;<br></br>
-        /// conversely, returns the number which is lower when <paramref name="w_0"/> is lowwer thran <paramref name="w_1"/>.
+        /// Returns number in interval [0,1) which is lower when <paramref name="w_0"/> is higher than <paramref name="w_1"/>;<br></br>
+        /// conversely, returns the number which is higher when <paramref name="w_0"/> is lowwer thran <paramref name="w_1"/>.
         /// </summary>
         /// <param name="w_0">Weight point 0.</param>
         /// <param name="w_1">Weight point 1.</param>
@@ -552,8 +552,8 @@ namespace Utility.Random
 
         public static float LinearWeightedFloat(this IRandomSource rnd, float w_0, float w_1, float from, float to)
         {
-            // Maps the result from `to` toward `from`, so a result of 0 gives `to`.
-            return to + (float)rnd.LinearWeighted(w_0, w_1) * (from - to);
+            // Maps the result from `from` toward `to`, so w_0 weighs `from` and w_1 weighs `to`.
+            return from + (float)rnd.LinearWeighted(w_0, w_1) * (to - from);
         }
 
         /// <summary>

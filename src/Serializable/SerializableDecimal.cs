@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace Utility.Serializable
@@ -24,15 +25,17 @@ namespace Utility.Serializable
 
         void ISerializationCallbackReceiver.OnAfterDeserialize()
         {
-            // A missing or unparsable string gives zero instead of throwing.
-            m_Value = decimal.TryParse(_str, out var res) ? res : decimal.Zero;
+            // A missing or unparsable string gives zero instead of throwing. A string saved before
+            // the invariant format was used is read in the current culture.
+            m_Value = decimal.TryParse(_str, NumberStyles.Float, CultureInfo.InvariantCulture, out var res)
+                || decimal.TryParse(_str, out res) ? res : decimal.Zero;
             // Cleared after reading so the string is only kept while serializing.
             _str = null;
         }
 
         void ISerializationCallbackReceiver.OnBeforeSerialize()
         {
-            _str = m_Value.ToString();
+            _str = m_Value.ToString(CultureInfo.InvariantCulture);
         }
 
         public static implicit operator decimal(SerializableDecimal sValue) => sValue.m_Value;
