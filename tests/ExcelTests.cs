@@ -117,6 +117,9 @@ public class ExcelTests
         repeated.AddColumn("Name");
         repeated.AddColumn("Name");
         Assert.ThrowsAny<Exception>(() => new ExcelObject(repeated).ReadFile());
+        // A write that fails on the setting leaves the workbook whole.
+        Assert.ThrowsAny<Exception>(() => new ExcelObject(repeated).WriteFile());
+        Assert.Null(Record.Exception(() => new ExcelObject(path).ReadFile()));
 
         Assert.True(ExcelUtility.IsExcelFilePath("a.XLSX"));
         // A header row with a missing cell (the file made directly): the gap is skipped.

@@ -37,6 +37,9 @@ public class MathParserTests
         Assert.Equal((Data)3, Eval("Floor(Log10(1000))"));
         Assert.Equal((Data)"(hi!", Eval("\"(\"+name+\"!\"", ("name", "hi")));
         Assert.Equal((Data)(-3), Eval("-(a+b)", ("a", 1), ("b", 2)));
+        Assert.Equal((Data)18, Eval("2*3^2"));
+        Assert.Equal((Data)true, Eval("T||F&&F"));
+        Assert.Equal((Data)0, Eval("i<2?a[i]:0", ("i", 5), ("a", Data.New(new[] { 5, 10 }))));
     }
 
     [Fact]

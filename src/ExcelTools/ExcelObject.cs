@@ -474,7 +474,7 @@ namespace Utility.ExcelTools
             }
 
             // The workbook is loaded and its read stream closed before the write stream below is
-            // opened, because FileMode.Create truncates the file.
+            // opened; the write stream truncates the file only when the workbook is written.
             var workbook = OpenWorkBook(filePath, createNew);
             sheet = OpenSheet(workbook, sheetName, opType);
 
@@ -494,12 +494,12 @@ namespace Utility.ExcelTools
                     fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                     break;
                 case OperationTypes.Override:
-                    // Both write modes truncate; Edit keeps old content only because the workbook
-                    // was already loaded into memory above.
-                    fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
+                    // Both write modes replace the file; Edit keeps old content only because the
+                    // workbook was already loaded into memory above.
+                    fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                     break;
                 case OperationTypes.Edit:
-                    fs = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
+                    fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                     break;
             }
 
@@ -561,7 +561,11 @@ namespace Utility.ExcelTools
                 {
                     var rowData = ReadRow(sheet.GetRow(i));
                     if (rowData != null)
-                        this.m_rowItems.Add(rowData.id, rowData);
+                    {
+                        // Add throws on a repeated id; the spawned row goes back to the pool first.
+                        try { this.m_rowItems.Add(rowData.id, rowData); }
+                        catch { rowData.Dispose(); throw; }
+                    }
                 }
             }
 
@@ -665,8 +669,9 @@ namespace Utility.ExcelTools
                     }
                 }
 
-                // Writing the whole workbook to the truncated stream replaces the file in both
-                // modes.
+                // The file is truncated only now, so a failure above leaves it whole; writing the
+                // whole workbook replaces the file in both modes.
+                fs.SetLength(0);
                 sheet.Workbook.Write(fs);
             }
         }

@@ -140,10 +140,11 @@ namespace Utility.MathParser
                     {
                         ASNode node = GetChild(i);
                         // Null children are skipped, so op.Func receives only the values that
-                        // exist, in child order.
+                        // exist, in child order. The ternary's unchosen branch is not evaluated
+                        // and passes Null, so a condition can guard it.
                         if (node != null)
                         {
-                            childValues.Add(node.Evaluate(valueGetter));
+                            childValues.Add(Name == "?" && i > 0 && childValues[0].AsBool() != (i == 1) ? Data.Null : node.Evaluate(valueGetter));
                         }
                     }
                     return op.Func(childValues);
@@ -195,7 +196,7 @@ namespace Utility.MathParser
                         ASNode node = GetChild(i);
                         if (node != null)
                         {
-                            childValues.Add(node.Evaluate(dataTable));
+                            childValues.Add(Name == "?" && i > 0 && childValues[0].AsBool() != (i == 1) ? Data.Null : node.Evaluate(dataTable));
                         }
                     }
                     return op.Func(childValues);

@@ -70,14 +70,14 @@ namespace Utility.MathParser
             Add(new Op("Deg2Rad", 1, true, values => 0.017453292f, type: OpType.Algo));
             // "+" joins strings when the left operand is a string and adds otherwise; its
             // TargetType admits numeric and string operands.
-            Add(new Op("+", 3, false, values => values[0].IsString ? Data.Concat(values[0], values[1]) : values[0] + values[1], type: OpType.Algo | OpType.Str, targetType: OpType.Algo | OpType.Str));
-            Add(new Op("-", 3, false, values => values[0] - values[1], type: OpType.Algo));
-            Add(new Op("*", 2, false, values => values[0] * values[1], type: OpType.Algo));
-            Add(new Op("/", 2, false, values => values[0] / values[1], type: OpType.Algo));
+            Add(new Op("+", 4, false, values => values[0].IsString ? Data.Concat(values[0], values[1]) : values[0] + values[1], type: OpType.Algo | OpType.Str, targetType: OpType.Algo | OpType.Str));
+            Add(new Op("-", 4, false, values => values[0] - values[1], type: OpType.Algo));
+            Add(new Op("*", 3, false, values => values[0] * values[1], type: OpType.Algo));
+            Add(new Op("/", 3, false, values => values[0] / values[1], type: OpType.Algo));
             // Div(a, b, fallback) returns fallback when b is 0, e.g. Div(6, 0, -1) is -1 and
             // Div(6, 3, -1) is 2.
             Add(new Op("Div", 1, false, Div, paramCount: 3, type: OpType.Algo));
-            Add(new Op("%", 2, false, values => values[0].AsDouble() % values[1].AsDouble(), type: OpType.Algo));
+            Add(new Op("%", 3, false, values => values[0].AsDouble() % values[1].AsDouble(), type: OpType.Algo));
             Add(new Op("^", 2, false, values => Math.Pow(values[0].AsDouble(), values[1].AsDouble()), type: OpType.Algo));
             Add(new Op("Neg", 1, false, values => -values[0].AsDouble(), type: OpType.Algo));
             Add(new Op("LogE", 1, false, values => Math.Log(values[0].AsDouble(), Math.E), paramCount: 1));
@@ -95,30 +95,30 @@ namespace Utility.MathParser
             Add(new Op("Round", 1, false, values => Math.Round(values[0].AsDouble()), paramCount: 1));
             Add(new Op("Round2", 1, false, values => Math.Round(values[0].AsDouble(), values[1].AsInt()), paramCount: 2));
             Add(new Op("Ceil", 1, false, values => Math.Ceiling(values[0].AsDouble()), paramCount: 1));
-            // The ternary has level 8, the same as MinLevel, and its type covers logic, numbers
+            // The ternary has level 9, the same as MinLevel, and its type covers logic, numbers
             // and strings because either branch is passed through unchanged.
-            Add(new Op("?", 8, false, values => values[0].AsBool() ? values[1] : values[2], type: OpType.Logic | OpType.Algo | OpType.Str));
+            Add(new Op("?", 9, false, values => values[0].AsBool() ? values[1] : values[2], type: OpType.Logic | OpType.Algo | OpType.Str));
             // Sin, Cos and Tan take degrees: Sin(90) converts to PI/2 and gives 1.
             Add(new Op("Sin", 1, false, values => Math.Sin(values[0].AsDouble() * Math.PI / 180), paramCount: 1, type: OpType.Algo));
             Add(new Op("Cos", 1, false, values => Math.Cos(values[0].AsDouble() * Math.PI / 180), paramCount: 1, type: OpType.Algo));
             Add(new Op("Tan", 1, false, values => Math.Tan(values[0].AsDouble() * Math.PI / 180), paramCount: 1, type: OpType.Algo));     
             Add(new Op("&&", 7, false, values => values[0].AsBool() && values[1].AsBool(), type: OpType.Logic));
-            Add(new Op("||", 6, false, values => values[0].AsBool() || values[1].AsBool(), type: OpType.Logic));
+            Add(new Op("||", 8, false, values => values[0].AsBool() || values[1].AsBool(), type: OpType.Logic));
             // Equality and inequality accept logic, numeric and string operands, but "=" is
             // limited to logic and numbers and the ordering operators to numbers.
-            Add(new Op("!=", 5, false, values => values[0] != values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
-            Add(new Op("==", 5, false, values => values[0] == values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
+            Add(new Op("!=", 6, false, values => values[0] != values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
+            Add(new Op("==", 6, false, values => values[0] == values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
             // The single-character forms "&", "|", "~=" and "~" behave exactly like "&&", "||",
             // "!=" and "!".
             Add(new Op("&", 7, false, values => values[0].AsBool() && values[1].AsBool(), type: OpType.Logic));
-            Add(new Op("|", 6, false, values => values[0].AsBool() || values[1].AsBool(), type: OpType.Logic));
-            Add(new Op("~=", 5, false, values => values[0] != values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
+            Add(new Op("|", 8, false, values => values[0].AsBool() || values[1].AsBool(), type: OpType.Logic));
+            Add(new Op("~=", 6, false, values => values[0] != values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo | OpType.Str));
             Add(new Op("~", 1, false, values => !values[0].AsBool(), type: OpType.Logic));
-            Add(new Op("=", 5, false, values => values[0] == values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo));           
-            Add(new Op(">=", 4, false, values => values[0] >= values[1], type: OpType.Logic, targetType: OpType.Algo));
-            Add(new Op(">", 4, false, values => values[0] > values[1], type: OpType.Logic, targetType: OpType.Algo));
-            Add(new Op("<=", 4, false, values => values[0] <= values[1], type: OpType.Logic, targetType: OpType.Algo));
-            Add(new Op("<", 4, false, values => values[0] < values[1], type: OpType.Logic, targetType: OpType.Algo));
+            Add(new Op("=", 6, false, values => values[0] == values[1], type: OpType.Logic, targetType: OpType.Logic | OpType.Algo));           
+            Add(new Op(">=", 5, false, values => values[0] >= values[1], type: OpType.Logic, targetType: OpType.Algo));
+            Add(new Op(">", 5, false, values => values[0] > values[1], type: OpType.Logic, targetType: OpType.Algo));
+            Add(new Op("<=", 5, false, values => values[0] <= values[1], type: OpType.Logic, targetType: OpType.Algo));
+            Add(new Op("<", 5, false, values => values[0] < values[1], type: OpType.Logic, targetType: OpType.Algo));
             Add(new Op("!", 1, false, values => !values[0].AsBool(), type: OpType.Logic));
             Add(new Op("T", 1, true, values => true, type: OpType.Logic));
             Add(new Op("F", 1, true, values => false, type: OpType.Logic));
@@ -165,7 +165,7 @@ namespace Utility.MathParser
             }
         }
 
-        public static int MinLevel { get => 8; }
+        public static int MinLevel { get => 9; }
 
         public static Op Get(string name)
         {
