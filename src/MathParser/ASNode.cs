@@ -102,6 +102,11 @@ namespace Utility.MathParser
             OpType = OpType.None;
         }
 
+        /// <summary>
+        /// A ternary's child 1 is taken when its condition (child 0) holds and child 2 otherwise.
+        /// </summary>
+        private bool IsUnchosenBranch(int i) => Name == "?" && i > 0 && childValues[0].AsBool() != (i == 1);
+
         public Data Evaluate(Func<string, Data> valueGetter)
         {
             Data GetVarValue()
@@ -144,7 +149,7 @@ namespace Utility.MathParser
                         // and passes Null, so a condition can guard it.
                         if (node != null)
                         {
-                            childValues.Add(Name == "?" && i > 0 && childValues[0].AsBool() != (i == 1) ? Data.Null : node.Evaluate(valueGetter));
+                            childValues.Add(IsUnchosenBranch(i) ? Data.Null : node.Evaluate(valueGetter));
                         }
                     }
                     return op.Func(childValues);
@@ -196,7 +201,7 @@ namespace Utility.MathParser
                         ASNode node = GetChild(i);
                         if (node != null)
                         {
-                            childValues.Add(Name == "?" && i > 0 && childValues[0].AsBool() != (i == 1) ? Data.Null : node.Evaluate(dataTable));
+                            childValues.Add(IsUnchosenBranch(i) ? Data.Null : node.Evaluate(dataTable));
                         }
                     }
                     return op.Func(childValues);
