@@ -25,7 +25,7 @@ namespace Utility.TaskSystem
 
             for (int i = 0; i < tasks.Count; i++)
             {
-                ((ITaskInternal)tasks[i])?.Abort();
+                tasks[i]?.Abort();
             }
         }
         protected override void OnDespawn(PoolEventContext context)

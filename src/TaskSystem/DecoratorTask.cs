@@ -32,7 +32,7 @@ namespace Utility.TaskSystem
             // Only a live target is aborted, so a target that already finished is left untouched.
             if (TargetTask.IsAlive)
             {
-                ((ITaskInternal)TargetTask).Abort();
+                TargetTask.Abort();
             }
         }
 
