@@ -7,7 +7,7 @@ namespace Utility.BehaviourTree
     public class RepeaterNode : DecoratorNode
     {
         private int count;
-        private int num;
+        private int runCount;
         public RepeaterNode(int count)
         {
             this.count = count;
@@ -21,21 +21,21 @@ namespace Utility.BehaviourTree
                 case Status.Failure:
                     // Success and Failure both count as one completed run; for example count 3
                     // succeeds after the third finished child run.
-                    num++;//运行了一次计数
+                    runCount++;//运行了一次计数
                     break;
                 case Status.Running:
                     break;
             }
             // The child is reset by its own Update on the next tick, so it repeats without any
             // reset here.
-            if (this.count >= 0 && num >= this.count)
+            if (this.count >= 0 && runCount >= this.count)
                 return Status.Success;
             return Status.Running;
         }
         protected override void OnReset()
         {
             base.OnReset();
-            num = 0;
+            runCount = 0;
         }
     }
 

@@ -52,11 +52,11 @@ namespace Utility.FSMSystem
                 // The index moves on before entering, so the next transition end picks the
                 // following entry.
                 NextIndex++;
-                var state = StateList[index];
+                var entry = StateList[index];
 
-                if (state.state != null && CanEnterState(index, state.state))
+                if (entry.state != null && CanEnterState(index, entry.state))
                 {
-                    EnterState(index, state.state, state.param);
+                    EnterState(index, entry.state, entry.param);
                 }
                 else
                 {
