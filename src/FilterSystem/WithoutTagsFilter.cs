@@ -45,16 +45,16 @@ namespace Utility.FilterSystem
             filter.m_withoutTags.Add(tag3);
             return filter;
         }
-        public static WithoutTagsFilter Spawn(params string[] requiredTags)
+        public static WithoutTagsFilter Spawn(params string[] excludedTags)
         {
             var filter = SimplePools.Spawn<WithoutTagsFilter>();
-            filter.m_withoutTags.AddRangeOrNull(requiredTags);
+            filter.m_withoutTags.AddRangeOrNull(excludedTags);
             return filter;
         }
-        public static WithoutTagsFilter Spawn(IEnumerable<string> requiredTags)
+        public static WithoutTagsFilter Spawn(IEnumerable<string> excludedTags)
         {
             var filter = SimplePools.Spawn<WithoutTagsFilter>();
-            filter.m_withoutTags.AddRangeOrNull(requiredTags);
+            filter.m_withoutTags.AddRangeOrNull(excludedTags);
             return filter;
         }
         protected override void OnDespawn(PoolEventContext context)

@@ -18,15 +18,15 @@ namespace Utility.ObserverPattern
         }
         public Notifier AddNewNotifier()
         {
-            var val = SimplePools.Spawn<Notifier>();
-            AddNotifier(val);
-            return val;
+            var notifier = SimplePools.Spawn<Notifier>();
+            AddNotifier(notifier);
+            return notifier;
         }
         public Notifier<T> AddNewNotifier<T>()
         {
-            var val = SimplePools.Spawn<Notifier<T>>();
-            AddNotifier(val);
-            return val;
+            var notifier = SimplePools.Spawn<Notifier<T>>();
+            AddNotifier(notifier);
+            return notifier;
         }
         public void RemoveNotifier(Notifier notifier)
         {

@@ -61,10 +61,10 @@ namespace Utility.ObserverPattern
         {
             // Stale observers are first copied to a buffer, because removing from the set while
             // enumerating it would throw.
-            using var destroyedObserver = Buffers.SpawnList<IObserver>();
-            foreach (var observer in m_observers) if (!observer.IsAttached) destroyedObserver.Add(observer);
+            using var detachedObservers = Buffers.SpawnList<IObserver>();
+            foreach (var observer in m_observers) if (!observer.IsAttached) detachedObservers.Add(observer);
 
-            foreach (var observer in destroyedObserver) Remove(observer);
+            foreach (var observer in detachedObservers) Remove(observer);
         }
     }
 }

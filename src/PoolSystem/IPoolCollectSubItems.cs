@@ -8,6 +8,6 @@ namespace Utility.PoolSystem
         /// <summary>
         /// Items are added to the passed collection, so the caller owns it and picks its type.
         /// </summary>
-        void CollectSubItems(ICollection<object> callbacks);
+        void CollectSubItems(ICollection<object> subItems);
     }
 }

@@ -165,12 +165,12 @@ namespace Utility.PoolSystem
 
             if (obj is IPoolCollectSubItems collectSubItems)
             {
-                using var callbacks = Buffers.SpawnList<object>();
-                collectSubItems.CollectSubItems(callbacks);
-                for (var i = 0; i < callbacks.Count; i++)
+                using var subItems = Buffers.SpawnList<object>();
+                collectSubItems.CollectSubItems(subItems);
+                for (var i = 0; i < subItems.Count; i++)
                 {
-                    if (callbacks[i] == obj) continue;
-                    InvokeOnSpawn(callbacks[i], context);
+                    if (subItems[i] == obj) continue;
+                    InvokeOnSpawn(subItems[i], context);
                 }
             }
         }
@@ -181,12 +181,12 @@ namespace Utility.PoolSystem
 
             if (obj is IPoolCollectSubItems collectSubItems)
             {
-                using var callbacks = Buffers.SpawnList<object>();
-                collectSubItems.CollectSubItems(callbacks);
-                for (var i = 0; i < callbacks.Count; i++)
+                using var subItems = Buffers.SpawnList<object>();
+                collectSubItems.CollectSubItems(subItems);
+                for (var i = 0; i < subItems.Count; i++)
                 {
-                    if (callbacks[i] == obj) continue;
-                    InvokeOnDespawn(callbacks[i], context);
+                    if (subItems[i] == obj) continue;
+                    InvokeOnDespawn(subItems[i], context);
                 }
             }
         }
@@ -351,18 +351,18 @@ namespace Utility.PoolSystem
             val = default;
 
             // fast
-            if (Parameter is IList<T> lst1)
+            if (Parameter is IList<T> typedList)
             {
-                return ListEX.TryGet(lst1, index, out val);
+                return ListEX.TryGet(typedList, index, out val);
             }
             
             // gc++
-            if (Parameter is IList lst2)
+            if (Parameter is IList list)
             {
-                var v = ListEX.TryGetItem(lst2, index);
-                if (v is T tmp)
+                var item = ListEX.TryGetItem(list, index);
+                if (item is T typedItem)
                 {
-                    val = tmp;
+                    val = typedItem;
                     return true;
                 }
                 return false;

@@ -246,12 +246,12 @@ namespace Utility.PoolSystem
 
         private readonly List<IPoolItem> m_components = new List<IPoolItem>();
 
-        void IPoolCollectSubItems.CollectSubItems(ICollection<object> callbacks)
+        void IPoolCollectSubItems.CollectSubItems(ICollection<object> subItems)
         {
             // Includes this component, which InvokeOnSpawn skips. The list is reused to avoid
             // allocating on every call.
             GetComponents(m_components);
-            callbacks.AddRangeOrNull(m_components);
+            subItems.AddRangeOrNull(m_components);
         }
 
         public UnityPoolItemRef GetPoolRef()

@@ -118,11 +118,11 @@ namespace Utility.GeneralObject.Internal
                 {
                     // GetMethods with NonPublic also returns inherited protected members, so an
                     // override in any class of the chain is found.
-                    var members = componentType.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic);
+                    var methods = componentType.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic);
 
-                    for (int i = 0; i < members.Length; i++)
+                    for (int i = 0; i < methods.Length; i++)
                     {
-                        var method = members[i];
+                        var method = methods[i];
 
                         // Only methods that go back to BaseComponent are considered, leaving
                         // same-named methods out.
