@@ -31,8 +31,7 @@ namespace Utility.FilterSystem
         {
             foreach (IFilter<T> filter in filters)
             {
-                bool isMatch = filter.Match(item);
-                if (!isMatch)
+                if (!filter.Match(item))
                     return false;
             }
             return true;

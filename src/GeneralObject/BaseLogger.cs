@@ -47,7 +47,7 @@ namespace Utility.GeneralObject
         /// writing.
         /// </summary>
         public TLogger Logger => EnableLog ? m_logger : null;
-        public List<string> Logs => ((BaseLogger)Logger)?.Logs; //logger为null的时候返回null
+        public List<string> Logs => Logger?.Logs; //logger为null的时候返回null
         private readonly TLogger m_logger = new TLogger();
         protected bool enableByDefault = true;
         public C_LoggerLogic()

@@ -251,8 +251,7 @@ namespace Utility.GeneralObject
             // must be assigned before the first spawn.
             foreach (var memberMeta in meta.componentMetas.Values)
             {
-                var o = memberMeta.GetComponentObject(this);
-                var component = (IComponent) o;
+                var component = (IComponent) memberMeta.GetComponentObject(this);
                 //目前对componentMeta的name等的获取无法感知如果一个物体多次AddObject(会造成相同的name,特性无法正常初始化)
                 AddComponentInternal(component, memberMeta.name, memberMeta.isPublic, false);
 
