@@ -104,13 +104,13 @@ namespace Utility.TreeModel
                 
             m_items.Add(data);
 
-            foreach (var node in n.Children)
+            foreach (var child in n.Children)
             {
                 // Null children are skipped, so they leave no item behind.
-                if (node != null)
+                if (child != null)
                 {
                     // Every child must also be a TNode, or the cast throws.
-                    ReadNode((TNode) node, depth + 1);
+                    ReadNode((TNode) child, depth + 1);
                 }
             }
         }

@@ -166,15 +166,15 @@ namespace Utility.TreeModel
             {
                 return false;
             }
-            int depth01 = node.GetDepth();
-            int depth02 = target.GetDepth();
-            if (depth01 > depth02)
+            int nodeDepth = node.GetDepth();
+            int targetDepth = target.GetDepth();
+            if (nodeDepth > targetDepth)
             {
-                return node.GetAncestor(depth01 - depth02) == target;
+                return node.GetAncestor(nodeDepth - targetDepth) == target;
             }
             else
             {
-                return target.GetAncestor(depth02 - depth01) == node;
+                return target.GetAncestor(targetDepth - nodeDepth) == node;
             }
         }
         public static ITreeNode GetRoot(this ITreeNode node)
@@ -638,18 +638,18 @@ namespace Utility.TreeModel
                 queue.Enqueue(node);
                 while (queue.Count > 0)
                 {
-                    var node01 = queue.Dequeue();
-                    if (node01 != null)
+                    var current = queue.Dequeue();
+                    if (current != null)
                     {
-                        if (node01.IsLeaf())
+                        if (current.IsLeaf())
                         {
-                            yield return node01;
+                            yield return current;
                         }
                         else
                         {
-                            foreach (var node02 in node01.Children)
+                            foreach (var child in current.Children)
                             {
-                                queue.Enqueue(node02);
+                                queue.Enqueue(child);
                             }
                         }
                     }
@@ -664,18 +664,18 @@ namespace Utility.TreeModel
                 queue.Enqueue((TDescendant)node);
                 while (queue.Count > 0)
                 {
-                    var node01 = queue.Dequeue();
-                    if (node01 != null)
+                    var current = queue.Dequeue();
+                    if (current != null)
                     {
-                        if (node01.IsLeaf())
+                        if (current.IsLeaf())
                         {
-                            yield return node01;
+                            yield return current;
                         }
                         else
                         {
-                            foreach (var node02 in node01.Children)
+                            foreach (var child in current.Children)
                             {
-                                queue.Enqueue((TDescendant)node02);
+                                queue.Enqueue((TDescendant)child);
                             }
                         }
                     }
@@ -819,8 +819,8 @@ namespace Utility.TreeModel
             {
                 case null: return;
 
-                case ITreeNode_List lisNode:
-                    ListRemoveAllChild(lisNode, isDestroy);
+                case ITreeNode_List listNode:
+                    ListRemoveAllChild(listNode, isDestroy);
                     return;
 
                 case ITreeNode_Dict dictNode:
@@ -849,10 +849,10 @@ namespace Utility.TreeModel
             {
                 return;
             }
-            using (var tree = SimplePools.Spawn<TreeClipboard>())
+            using (var clipboard = SimplePools.Spawn<TreeClipboard>())
             {
-                tree.ReadNode<ITreeNode_TransferData>(node);
-                tree.WriteNodeByIndex_DataOnly(target);
+                clipboard.ReadNode<ITreeNode_TransferData>(node);
+                clipboard.WriteNodeByIndex_DataOnly(target);
             }
         }
         public static void TransferByIndex<TNode>(this ITreeNode_TransferData node, TNode target, bool isOverride)
@@ -862,10 +862,10 @@ namespace Utility.TreeModel
             {
                 return;
             }
-            using (var tree = SimplePools.Spawn<TreeClipboard>())
+            using (var clipboard = SimplePools.Spawn<TreeClipboard>())
             {
-                tree.ReadNode<ITreeNode_TransferData>(node);
-                tree.WriteNodeByIndex(target, isOverride);
+                clipboard.ReadNode<ITreeNode_TransferData>(node);
+                clipboard.WriteNodeByIndex(target, isOverride);
             }
         }
         public static void TransferByKey_DataOnly<TNode>(this ITreeNode_TransferData node, TNode target)
@@ -875,10 +875,10 @@ namespace Utility.TreeModel
             {
                 return;
             }
-            using (var tree = SimplePools.Spawn<TreeClipboard>())
+            using (var clipboard = SimplePools.Spawn<TreeClipboard>())
             {
-                tree.ReadNode<ITreeNode_TransferData>(node);
-                tree.WriteNodeByKey_DataOnly(target);
+                clipboard.ReadNode<ITreeNode_TransferData>(node);
+                clipboard.WriteNodeByKey_DataOnly(target);
             }
         }
         public static void TransferByKey<TNode>(this ITreeNode_TransferData node, TNode target, bool isOverride)
@@ -888,10 +888,10 @@ namespace Utility.TreeModel
             {
                 return;
             }
-            using (var tree = SimplePools.Spawn<TreeClipboard>())
+            using (var clipboard = SimplePools.Spawn<TreeClipboard>())
             {
-                tree.ReadNode<ITreeNode_TransferData>(node);
-                tree.WriteNodeByKey(target, isOverride);
+                clipboard.ReadNode<ITreeNode_TransferData>(node);
+                clipboard.WriteNodeByKey(target, isOverride);
             }
         }
         #endregion
@@ -1050,9 +1050,9 @@ namespace Utility.TreeModel
         {
             if (node.IsParentOf(child))
             {
-                if (child is ITreeNode_Key keySet)
+                if (child is ITreeNode_Key keyNode)
                 {
-                    return keySet.Key;
+                    return keyNode.Key;
                 }
                 foreach (var key in node.Keys)
                 {
@@ -1496,10 +1496,10 @@ namespace Utility.TreeModel
         {
             if (node != null)
             {
-                var allowContain = node.GetChild(key);
-                if (allowContain != null)
+                var existing = node.GetChild(key);
+                if (existing != null)
                 {
-                    return allowContain;
+                    return existing;
                 }
                 return node.AddNewChild(key);
             }
@@ -1835,10 +1835,10 @@ namespace Utility.TreeModel
         {
             if (node != null)
             {
-                var allowContain = node.GetChild(index);
-                if (allowContain != null)
+                var existing = node.GetChild(index);
+                if (existing != null)
                 {
-                    return allowContain;
+                    return existing;
                 }
                 return node.SetNewChild(index);
             }
