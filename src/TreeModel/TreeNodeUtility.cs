@@ -772,7 +772,7 @@ namespace Utility.TreeModel
             {
                 throw new Exception($"{nameof(child)} already has parent");
             }
-            if (node.GetRoot() == (ITreeNode)child)
+            if (node.GetRoot() == child)
             {
                 throw new Exception($"{nameof(child)} is root of this node");
             }

@@ -44,7 +44,7 @@ namespace Utility.TreeModel
         public bool RemoveChild(string key, bool isDestroy)
             => TreeNodeUtility.RemoveChild((ITreeNode_Dict) this, key, isDestroy);
         public bool RemoveChild(TNode child, bool isDestroy)
-            => TreeNodeUtility.RemoveChild((ITreeNode_Dict) this, (ITreeNode) child, isDestroy);
+            => TreeNodeUtility.RemoveChild((ITreeNode_Dict) this, child, isDestroy);
         public void RemoveAllChild(bool isDestroy)
             => TreeNodeUtility.RemoveAllChild(this, isDestroy);
     }

@@ -54,7 +54,7 @@ namespace Utility.TreeModel
         public bool InsertChild(TNode child, int index) => TreeNodeUtility.InsertChild(this, child, index);
 
         public bool RemoveChild(TNode child, bool isDestroy)
-            => TreeNodeUtility.RemoveChild((ITreeNode_List) this, (ITreeNode) child, isDestroy);
+            => TreeNodeUtility.RemoveChild((ITreeNode_List) this, child, isDestroy);
         public bool RemoveChild(int index, bool isDestroy)
             => TreeNodeUtility.RemoveChild((ITreeNode_List) this, index, isDestroy);
         public void RemoveAllChild(bool isDestroy)
