@@ -210,38 +210,38 @@ namespace Utility.DataStruct {
             switch (val) {
                 case null:
                     return Null;
-                case int val2:
-                    return New(val2);
-                case IEnumerable<int> val3:
-                    return New(val3);
-                case float val4:
-                    return New(val4);
-                case IEnumerable<float> val5:
-                    return New(val5);
-                case double val6:
-                    return New(val6);
-                case IEnumerable<double> val7:
-                    return New(val7);
-                case bool val8:
-                    return New(val8);
-                case IEnumerable<bool> val9:
-                    return New(val9);
-                case string val10:
-                    return New(val10);
-                case IEnumerable<string> val11:
-                    return New(val11);
-                case Enum val12:
-                    return New(val12);
-                case Guid val13:
-                    return New(val13);
-                case IEnumerable<Guid> val14:
-                    return New(val14);
-                case IntTuple4 val15:
-                    return New(val15);
-                case FloatTuple4 val16:
-                    return New(val16);
-                case ByteTuple16 val17:
-                    return New(val17);
+                case int intVal:
+                    return New(intVal);
+                case IEnumerable<int> intVals:
+                    return New(intVals);
+                case float floatVal:
+                    return New(floatVal);
+                case IEnumerable<float> floatVals:
+                    return New(floatVals);
+                case double doubleVal:
+                    return New(doubleVal);
+                case IEnumerable<double> doubleVals:
+                    return New(doubleVals);
+                case bool boolVal:
+                    return New(boolVal);
+                case IEnumerable<bool> boolVals:
+                    return New(boolVals);
+                case string str:
+                    return New(str);
+                case IEnumerable<string> strs:
+                    return New(strs);
+                case Enum enumVal:
+                    return New(enumVal);
+                case Guid guid:
+                    return New(guid);
+                case IEnumerable<Guid> guids:
+                    return New(guids);
+                case IntTuple4 intTuple4:
+                    return New(intTuple4);
+                case FloatTuple4 floatTuple4:
+                    return New(floatTuple4);
+                case ByteTuple16 byteTuple16:
+                    return New(byteTuple16);
                 default:
                     throw new NotSupportedException($"does not support type: {val.GetType()}");
             }
@@ -1256,7 +1256,7 @@ namespace Utility.DataStruct {
             return false;
         }
 
-        private static Exception InvalidOperationException(string operation, Data a, Data b) {
+        private static Exception InvalidOperationError(string operation, Data a, Data b) {
             return new Exception($"Operation {operation} is invalid between {a.dataType} and {b.dataType}");
         }
 
@@ -1400,7 +1400,7 @@ namespace Utility.DataStruct {
 
             // Reached when a Number is combined with a tuple. Addition has no scalar broadcast,
             // unlike Multiply.
-            throw InvalidOperationException(nameof(Add), a, b);
+            throw InvalidOperationError(nameof(Add), a, b);
         }
 
         public static Data Subtract(Data a, Data b) {
@@ -1429,7 +1429,7 @@ namespace Utility.DataStruct {
                 if (a.IsFloatTuple4) return (float)val1 * a.value.v_float4;
             }
 
-            throw InvalidOperationException(nameof(Multiply), a, b);
+            throw InvalidOperationError(nameof(Multiply), a, b);
         }
 
         public static Data Divide(Data a, Data b) {
@@ -1438,15 +1438,15 @@ namespace Utility.DataStruct {
             // rules instead of throwing.
             b.AssertIsType(Types.Number, true);
             if (b.IsNumber) {
-                var number0 = b.value.v_double;
-                if (a.IsNumber) return a.value.v_double / number0;
-                if (a.IsIntTuple4) return a.value.v_int4 / (float)number0;
-                if (a.IsFloatTuple4) return a.value.v_float4 / (float)number0;
+                var divisor = b.value.v_double;
+                if (a.IsNumber) return a.value.v_double / divisor;
+                if (a.IsIntTuple4) return a.value.v_int4 / (float)divisor;
+                if (a.IsFloatTuple4) return a.value.v_float4 / (float)divisor;
             } else {
                 return a;
             }
 
-            throw InvalidOperationException(nameof(Divide), a, b);
+            throw InvalidOperationError(nameof(Divide), a, b);
         }
 
         public static Data LogicNegate(Data a) {

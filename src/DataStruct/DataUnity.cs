@@ -52,24 +52,24 @@ namespace Utility.DataStruct {
                     // Text that cannot be parsed becomes 0.
                     value.v_double = double.TryParse(stringVal,
                                          System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
-                                         System.Globalization.CultureInfo.InvariantCulture, out double val) ?
-                        val : 0;
+                                         System.Globalization.CultureInfo.InvariantCulture, out double number) ?
+                        number : 0;
                     stringVal = null;
                     break;
                 case Types.Enum:
                     value.v_double = double.TryParse(stringVal,
                                          System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
-                                         System.Globalization.CultureInfo.InvariantCulture, out double val1) ?
-                        val1 : 0;
+                                         System.Globalization.CultureInfo.InvariantCulture, out double enumCode) ?
+                        enumCode : 0;
                     stringVal = null;
                     break;
                 case Types.Bool:
-                    value.v_bool = bool.TryParse(stringVal, out bool val2) ? val2 : false;
+                    value.v_bool = bool.TryParse(stringVal, out bool boolVal) ? boolVal : false;
                     stringVal = null;
                     break;
                 case Types.Guid:
-                    value.v_guid = Guid.TryParse(stringVal, out var val3) ?
-                        val3 : default;
+                    value.v_guid = Guid.TryParse(stringVal, out var guid) ?
+                        guid : default;
                     stringVal = null;
                     break;
                 case Types.IntTuple4:
