@@ -347,7 +347,7 @@ namespace Utility.DataStruct {
         }
 
         public static Data New(double? val) {
-            return val == null ? Null : (Data)val.Value;
+            return val == null ? Null : val.Value;
         }
 
         public static Data New(int val) {
@@ -390,7 +390,7 @@ namespace Utility.DataStruct {
         }
 
         public static Data New(bool? val) {
-            return val == null ? Null : (Data)val.Value;
+            return val == null ? Null : val.Value;
         }
 
         public static Data New(IEnumerable<bool> val) {

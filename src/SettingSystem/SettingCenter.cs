@@ -34,15 +34,15 @@ namespace Utility.SettingSystem
 
             // Built on first request per type; types that are not Setting subclasses return null
             // and are not cached.
-            if (!settingDict.TryGetValue(type, out var ss) && type.IsSubclassOf(typeof(Setting)))
+            if (!settingDict.TryGetValue(type, out var settings) && type.IsSubclassOf(typeof(Setting)))
             {
                 // An ILookup yields an empty group for unknown keys, so a type with no assets gets
                 // an empty Settings.
-                ss = new Settings(type, settingObjectLookup[type]);
-                settingDict[type] = ss;
+                settings = new Settings(type, settingObjectLookup[type]);
+                settingDict[type] = settings;
             }
 
-            return ss;
+            return settings;
         }
 
         public static void LoadSettings(bool forceReload = false)
@@ -90,10 +90,10 @@ namespace Utility.SettingSystem
         {
             Setting setting = null;
 
-            var ss = GetSettingsInternal(settingType);
-            if (ss != null && key != null)
+            var settings = GetSettingsInternal(settingType);
+            if (settings != null && key != null)
             {
-                ss.dict.TryGetValue(key, out setting);
+                settings.dict.TryGetValue(key, out setting);
             }
 
             if (setting == null && throwException)
@@ -117,7 +117,6 @@ namespace Utility.SettingSystem
 
             if (setting == null && throwException)
             {
-                bool isSingleton = settingType.IsSubclassOf(typeof(SingletonSetting));
                 throw new Exception($"Cannot find setting of type {settingType.Name}");
             }
 
