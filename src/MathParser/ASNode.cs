@@ -122,23 +122,23 @@ namespace Utility.MathParser
                 case NodeTypes.Const:
                     return value;
                 case NodeTypes.Variable:
-                    Data tempData = GetVarValue();
+                    Data varData = GetVarValue();
                     // A variable with a child is an array access such as a[i+1]; the child is the
                     // index expression.
                     if (ChildCount >= 1)
                     {
                         Data indexData = GetChild(0).Evaluate(valueGetter);
                         int index = indexData.AsInt(Data.RoundingType.Null);
-                        if (tempData.TryGetItem(index, out Data result))
+                        if (varData.TryGetItem(index, out Data result))
                         {
                             return result;
                         }
                         else
                         {
-                            throw new Exception(string.Format("无法从数组{0}获得对应索引{1}处的值", tempData, index));
+                            throw new Exception(string.Format("无法从数组{0}获得对应索引{1}处的值", varData, index));
                         }
                     }
-                    return tempData;
+                    return varData;
                 case NodeTypes.Operation:
                     childValues.Clear();
                     for (int i = 0; i < ChildCount; i++)
@@ -179,21 +179,21 @@ namespace Utility.MathParser
                 case NodeTypes.Const:
                     return value;
                 case NodeTypes.Variable:
-                    Data tempData = GetVarValue();
+                    Data varData = GetVarValue();
                     if (ChildCount >= 1)
                     {
                         Data indexData = GetChild(0).Evaluate(dataTable);
                         int index = indexData.AsInt(Data.RoundingType.Null);
-                        if (tempData.TryGetItem(index, out Data result))
+                        if (varData.TryGetItem(index, out Data result))
                         {
                             return result;
                         }
                         else
                         {
-                            throw new Exception(string.Format("无法从数组{0}获得对应索引{1}处的值", tempData, index));
+                            throw new Exception(string.Format("无法从数组{0}获得对应索引{1}处的值", varData, index));
                         }
                     }
-                    return tempData;
+                    return varData;
                 case NodeTypes.Operation:
                     childValues.Clear();
                     for (int i = 0; i < ChildCount; i++)
@@ -379,7 +379,7 @@ namespace Utility.MathParser
             {
                 syntaxContext.name = word.ToString();
             }
-            else if (ASTreeUtility.IsMathFunc(syntaxContext))
+            else if (ASTreeUtility.TryReadOpName(syntaxContext))
             {
             }
             else if (word >= '0' && word <= '9')
@@ -435,15 +435,15 @@ namespace Utility.MathParser
         }
         private double Number()
         {
-            // Despite its name, this flag is set by the first '.', so only one decimal point is
-            // accepted: "1.2.3" reads 1.2 and leaves ".3".
-            bool lastCharIsNumber = false;
+            // This flag is set by the first '.', so only one decimal point is accepted: "1.2.3"
+            // reads 1.2 and leaves ".3".
+            bool hasDecimalPoint = false;
             syntaxContext.builder.Clear();
-            while ((syntaxContext.expression[syntaxContext.index] >= '0' && syntaxContext.expression[syntaxContext.index] <= '9') || (syntaxContext.expression[syntaxContext.index] == '.' && !lastCharIsNumber))
+            while ((syntaxContext.expression[syntaxContext.index] >= '0' && syntaxContext.expression[syntaxContext.index] <= '9') || (syntaxContext.expression[syntaxContext.index] == '.' && !hasDecimalPoint))
             {
                 if (syntaxContext.expression[syntaxContext.index] == '.')
                 {
-                    lastCharIsNumber = true;
+                    hasDecimalPoint = true;
                 }
                 syntaxContext.builder.Append(syntaxContext.expression[syntaxContext.index]);
                 syntaxContext.index++;
@@ -673,7 +673,7 @@ namespace Utility.MathParser
                 NextToken();
                 return result;
             }
-            else if (ASTreeUtility.ParamNumContain(syntaxContext.name)) //数学函数
+            else if (ASTreeUtility.ContainMathFunc(syntaxContext.name)) //数学函数
             {
                 return SolveMathFunc();
 

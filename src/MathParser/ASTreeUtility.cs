@@ -177,7 +177,7 @@ namespace Utility.MathParser
             return opTable.TryGetValue<string, Op>(name).ParamCount;
         }
 
-        public static bool ParamNumContain(string name)
+        public static bool ContainMathFunc(string name)
         {
             return opTable.TryGetValue(name, out Op op) && op.IsMathFunc;
         }
@@ -197,7 +197,7 @@ namespace Utility.MathParser
         /// of the scan is the dictionary's own, so when one key is a prefix of another ("!" and
         /// "!=", "&lt;" and "&lt;="), which one wins is not fixed here.
         /// </summary>
-        public static bool IsMathFunc(ASTree.Context context)
+        public static bool TryReadOpName(ASTree.Context context)
         {
             foreach (var op in opTable)
             {

@@ -26,7 +26,7 @@ namespace Utility.MathParser
 
         public MathExpression() { }
         public MathExpression(string exp) { ExpressionStr = exp; }
-        public MathExpression(string exp, DataTable varDict) { ExpressionStr = exp; VarDataTable = varDict; }
+        public MathExpression(string exp, DataTable dataTable) { ExpressionStr = exp; VarDataTable = dataTable; }
 
         /// <summary>
         /// Every access reparses if the string has changed, so editing ExpressionStr is picked up
