@@ -251,11 +251,11 @@ namespace Utility.ExcelTools
                 else if (opType == OperationTypes.Override || opType == OperationTypes.Edit)
                 {
                     // Missing data columns are appended to the right of both the id column and the
-                    // existing cells. Example: id at 3 and LastCellNum 6 gives num = max(4, 6) =
-                    // 6, so new columns take 6, 7 and so on.
-                    var num = (context.idColumn?.index ?? 0) + 1;
+                    // existing cells. Example: id at 3 and LastCellNum 6 gives nextColumnIndex =
+                    // max(4, 6) = 6, so new columns take 6, 7 and so on.
+                    var nextColumnIndex = (context.idColumn?.index ?? 0) + 1;
                     var lastCell = (headerRow?.LastCellNum ?? 1);
-                    num = Math.Max(num, lastCell);
+                    nextColumnIndex = Math.Max(nextColumnIndex, lastCell);
 
                     foreach (var column in context.columns.Values)
                     {
@@ -263,8 +263,8 @@ namespace Utility.ExcelTools
                         // ones get new indexes, so existing column order in the file is kept.
                         if (column.index < 0)
                         {
-                            column.index = num;
-                            num++;
+                            column.index = nextColumnIndex;
+                            nextColumnIndex++;
                         }
                     }
                 }
@@ -684,11 +684,11 @@ namespace Utility.ExcelTools
 
 
         /// <summary>
-        /// The parameter is a cell column index despite its name.
+        /// The parameter is a cell column index.
         /// </summary>
-        private ICell GetOrCreateCell(IRow row, int rowNum)
+        private ICell GetOrCreateCell(IRow row, int columnIndex)
         {
-            return row.GetCell(rowNum) ?? row.CreateCell(rowNum);
+            return row.GetCell(columnIndex) ?? row.CreateCell(columnIndex);
         }
 
 
