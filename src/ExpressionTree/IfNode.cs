@@ -9,15 +9,15 @@ namespace Utility.ExpressionTree {
         /// </summary>
         protected override void OnExecute(ExpTreeContext context) {
             var cond = (BoolNode)GetChild(0);
-            var action_c = (ActionNode)GetChild(1);
-            var action_a = (ActionNode)GetChild(2);
+            var thenAction = (ActionNode)GetChild(1);
+            var elseAction = (ActionNode)GetChild(2);
             // The condition must run before Value is read, because Value holds the result of its
             // last execution.
             cond.Execute(context);
             if (cond.Value)
-                action_c.Execute(context);
+                thenAction.Execute(context);
             else
-                action_a.Execute(context);
+                elseAction.Execute(context);
         }
     }
 }
