@@ -155,21 +155,21 @@ namespace Utility.GraphSystem
                         // along a route.
                         if (edgeCost >= 0)
                         {
-                            // Despite its name this is the G value, the cost so far. The heuristic
+                            // This is the G value, the cost so far. The heuristic
                             // is added only to the queue priority. Example: G 3 plus an edge cost
                             // of 2 gives 5.
-                            float hPlusG = nodeCostDict[node] + edgeCost;
+                            float costSoFar = nodeCostDict[node] + edgeCost;
                             var anotherNode = edge.To;
                             //如果没有访问过或者求得的权值更优,则更新
-                            if (!nodeFromEdgeDict.ContainsKey(anotherNode) || hPlusG < nodeCostDict[anotherNode])
+                            if (!nodeFromEdgeDict.ContainsKey(anotherNode) || costSoFar < nodeCostDict[anotherNode])
                             {
                                 float heuristic = GetHeuristic(graph, anotherNode, to);
                                 // The priority is F = G + H. SortedLinkedList.Pop is expected to
                                 // return the smallest key first.
-                                queue.Add(hPlusG + heuristic, edge);
+                                queue.Add(costSoFar + heuristic, edge);
 
                                 nodeFromEdgeDict[anotherNode] = edge;
-                                nodeCostDict[anotherNode] = hPlusG;
+                                nodeCostDict[anotherNode] = costSoFar;
                             }
                         }
                     }
