@@ -106,23 +106,23 @@ namespace Utility.Mathematics
 
             // Each hash step adds the next axis index and masks to 0..255, so the corner hashes
             // stay inside the table.
-            var aaa = perm[xi] + yi & 0xFF;
+            var a = perm[xi] + yi & 0xFF;
 
-            var aa = perm[aaa] + zi & 0xFF;
-            var ba = perm[xi + 1] + yi & 0xFF;
+            var aa = perm[a] + zi & 0xFF;
+            var b = perm[xi + 1] + yi & 0xFF;
 
-            var aba = perm[ba] + zi & 0xFF;
+            var ba = perm[b] + zi & 0xFF;
 
-            var aab = perm[aaa + 1] + zi & 0xFF;
-            var abb = perm[ba + 1] + zi & 0xFF;
+            var ab = perm[a + 1] + zi & 0xFF;
+            var bb = perm[b + 1] + zi & 0xFF;
 
             return Lerp(w,
                 Lerp(v,
-                    Lerp(u, Grad(perm[aa], x, y, z), Grad(perm[aba], x - 1, y, z)),
-                    Lerp(u, Grad(perm[aab], x, y - 1, z), Grad(perm[abb], x - 1, y - 1, z))),
+                    Lerp(u, Grad(perm[aa], x, y, z), Grad(perm[ba], x - 1, y, z)),
+                    Lerp(u, Grad(perm[ab], x, y - 1, z), Grad(perm[bb], x - 1, y - 1, z))),
                 Lerp(v,
-                    Lerp(u, Grad(perm[aa + 1], x, y, z - 1), Grad(perm[aba + 1], x - 1, y, z - 1)),
-                    Lerp(u, Grad(perm[aab + 1], x, y - 1, z - 1), Grad(perm[abb + 1], x - 1, y - 1, z - 1))));
+                    Lerp(u, Grad(perm[aa + 1], x, y, z - 1), Grad(perm[ba + 1], x - 1, y, z - 1)),
+                    Lerp(u, Grad(perm[ab + 1], x, y - 1, z - 1), Grad(perm[bb + 1], x - 1, y - 1, z - 1))));
         }
 
         protected override float Sample4D(float x, float y, float z, float w)
@@ -177,40 +177,40 @@ namespace Utility.Mathematics
 
             // Unlike the lower dimensions, these sums are not masked. perm must therefore be long
             // enough to index up to roughly three times 255 plus 2.
-            var xyA = perm[xi] + yi;
-            var xy1 = perm[xyA] + zi;
-            var xy2 = perm[xyA + 1] + zi;
-            var xy3 = perm[xi + 1] + yi;
-            var xy41 = perm[xy3] + zi;
-            var xy42 = perm[xy3 + 1] + zi;
+            var a = perm[xi] + yi;
+            var aa = perm[a] + zi;
+            var ab = perm[a + 1] + zi;
+            var b = perm[xi + 1] + yi;
+            var ba = perm[b] + zi;
+            var bb = perm[b + 1] + zi;
 
-            var aaaa = perm[xy1] + wi;
-            var zz = perm[xy1 + 1] + wi;
-            var ba = perm[xy2] + wi;
-            var ca = perm[xy2 + 1] + wi;
-            var cb = perm[xy41] + wi;
-            var da = perm[xy41 + 1] + wi;
-            var eb = perm[xy42] + wi;
-            var fa = perm[xy42 + 1] + wi;
+            var aaa = perm[aa] + wi;
+            var aab = perm[aa + 1] + wi;
+            var aba = perm[ab] + wi;
+            var abb = perm[ab + 1] + wi;
+            var baa = perm[ba] + wi;
+            var bab = perm[ba + 1] + wi;
+            var bba = perm[bb] + wi;
+            var bbb = perm[bb + 1] + wi;
 
             // The nesting order must match the corner hashes: u blends x corners, v blends y, ws
             // blends z, and t blends w.
             return Lerp(t,
                 Lerp(ws,
                     Lerp(v,
-                        Lerp(u, Grad(perm[aaaa], x, y, z, w), Grad(perm[cb], x - 1, y, z, w)),
-                        Lerp(u, Grad(perm[ba], x, y - 1, z, w), Grad(perm[eb], x - 1, y - 1, z, w))),
+                        Lerp(u, Grad(perm[aaa], x, y, z, w), Grad(perm[baa], x - 1, y, z, w)),
+                        Lerp(u, Grad(perm[aba], x, y - 1, z, w), Grad(perm[bba], x - 1, y - 1, z, w))),
                     Lerp(v,
-                        Lerp(u, Grad(perm[zz], x, y, z - 1, w), Grad(perm[da], x - 1, y, z - 1, w)),
-                        Lerp(u, Grad(perm[ca], x, y - 1, z - 1, w), Grad(perm[fa], x - 1, y - 1, z - 1, w)))),
+                        Lerp(u, Grad(perm[aab], x, y, z - 1, w), Grad(perm[bab], x - 1, y, z - 1, w)),
+                        Lerp(u, Grad(perm[abb], x, y - 1, z - 1, w), Grad(perm[bbb], x - 1, y - 1, z - 1, w)))),
                 Lerp(ws,
                     Lerp(v,
-                        Lerp(u, Grad(perm[aaaa + 1], x, y, z, w - 1), Grad(perm[cb + 1], x - 1, y, z, w - 1)),
-                        Lerp(u, Grad(perm[ba + 1], x, y - 1, z, w - 1), Grad(perm[eb + 1], x - 1, y - 1, z, w - 1))),
+                        Lerp(u, Grad(perm[aaa + 1], x, y, z, w - 1), Grad(perm[baa + 1], x - 1, y, z, w - 1)),
+                        Lerp(u, Grad(perm[aba + 1], x, y - 1, z, w - 1), Grad(perm[bba + 1], x - 1, y - 1, z, w - 1))),
                     Lerp(v,
-                        Lerp(u, Grad(perm[zz + 1], x, y, z - 1, w - 1), Grad(perm[da + 1], x - 1, y, z - 1, w - 1)),
-                        Lerp(u, Grad(perm[ca + 1], x, y - 1, z - 1, w - 1),
-                            Grad(perm[fa + 1], x - 1, y - 1, z - 1, w - 1)))));
+                        Lerp(u, Grad(perm[aab + 1], x, y, z - 1, w - 1), Grad(perm[bab + 1], x - 1, y, z - 1, w - 1)),
+                        Lerp(u, Grad(perm[abb + 1], x, y - 1, z - 1, w - 1),
+                            Grad(perm[bbb + 1], x - 1, y - 1, z - 1, w - 1)))));
         }
     }
 }
