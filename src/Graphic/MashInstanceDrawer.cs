@@ -132,12 +132,10 @@ namespace Utility.Graphic
 
         private Matrix4x4[] GetArray(int batchIndex)
         {
-	        Matrix4x4[] ret = null;
             // Arrays are created only on first use of a batch index and reused afterwards.
             if (matricesList.Count <= batchIndex)
             {
-                ret = new Matrix4x4[BatchSize];
-                matricesList.Add(ret);
+                matricesList.Add(new Matrix4x4[BatchSize]);
             }
 	        return matricesList[batchIndex];
         }

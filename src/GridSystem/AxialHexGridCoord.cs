@@ -56,7 +56,7 @@ namespace Utility.GridSystem
 		/// Hex distance is half the sum of the three cube differences. For (0,0) to (2,-1): (2 + 1
 		/// + 1) / 2 = 2.
 		/// </summary>
-		public static int GetDistance(AxialHexGridCoord a, AxialHexGridCoord b) => ((int)Math.Abs(a.q - b.q) + (int)Math.Abs(a.q + a.r - b.q - b.r) + (int)Math.Abs(a.r - b.r)) / 2;
+		public static int GetDistance(AxialHexGridCoord a, AxialHexGridCoord b) => (Math.Abs(a.q - b.q) + Math.Abs(a.q + a.r - b.q - b.r) + Math.Abs(a.r - b.r)) / 2;
 
 		/// <summary>
 		/// Returns cells exactly radius steps from the origin: 6 × radius cells for radius &gt; 0,

@@ -44,7 +44,7 @@ namespace Utility.Random
         {
             var d = rnd.Sample();
             // Spreads the sample over the full int range, which equals -2^31 + d*(2^32-1).
-            return (int)(-2147483648d + d * 2147483647d - d * -2147483648d);
+            return (int)(int.MinValue + d * int.MaxValue - d * int.MinValue);
         }
 
         /// <summary>
@@ -485,8 +485,7 @@ namespace Utility.Random
 
         public static float GaussianFloat(this IRandomSource rnd, float mean = 0, float stdDev = 1)
         {
-            var v = (float)rnd.Gaussian(mean, stdDev);
-            return v;
+            return (float)rnd.Gaussian(mean, stdDev);
         }
 
         public static Vector2 GaussianVector2(this IRandomSource rnd, Vector2 mean = default, float stdDev = 1)
