@@ -12,11 +12,11 @@ namespace Utility
 			if (items == null)
 				return;
 			// Indexing an IList avoids allocating an enumerator.
-			if (items is IList<T> lIndexer)
+			if (items is IList<T> itemList)
 			{
-				for (int i = 0, count = lIndexer.Count; i < count; i++)
+				for (int i = 0, count = itemList.Count; i < count; i++)
 				{
-					list.Add(lIndexer[i]);
+					list.Add(itemList[i]);
 				}
 			}
 			else
@@ -59,11 +59,11 @@ namespace Utility
 				return;
 			// Duplicates within items are also skipped, because each one is checked after the
 			// earlier ones have been added.
-			if (items is IList<T> lIndexer)
+			if (items is IList<T> itemList)
 			{
-				for (int i = 0; i < lIndexer.Count; i++)
+				for (int i = 0; i < itemList.Count; i++)
 				{
-					AddUnique(list, lIndexer[i]);
+					AddUnique(list, itemList[i]);
 				}
 			}
 			else

@@ -603,14 +603,14 @@ namespace Utility
         /// Removes only the first item that matches. If none matches, index ends equal to Count and
         /// nothing is removed. A null predicate does nothing.
         /// </summary>
-        public static void RemoveFirst<T>(this IList<T> list, Predicate<T> march)
+        public static void RemoveFirst<T>(this IList<T> list, Predicate<T> match)
         {
-            if (march == null) return;
+            if (match == null) return;
             
             int index = 0;
             foreach (var item in list)
             {
-                if (march(item))
+                if (match(item))
                 {
                     break;
                 }
@@ -940,11 +940,11 @@ namespace Utility
         /// </summary>
         public static string ToString_Content<T>(this IEnumerable<T> items)
         {
-            using var _ = TextBuilder.Spawn();
-            _.Append("{");
-            _.AppendJoin(", ", items, true);
-            _.Append("}");
-            return _.ToString();
+            using var builder = TextBuilder.Spawn();
+            builder.Append("{");
+            builder.AppendJoin(", ", items, true);
+            builder.Append("}");
+            return builder.ToString();
         }
 
         /// <summary>

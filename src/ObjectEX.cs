@@ -13,17 +13,17 @@ namespace Utility
         /// </summary>
         /// <typeparam name="T">对象类型</typeparam>
         /// <param name="obj">对象</param>
-        /// <param name="var">对象引用</param>
+        /// <param name="objRef">对象引用</param>
         /// <returns>为空的真值</returns>
-        public static bool IsNull<T>(this T obj, out T var) where T : class { var = obj; return obj is Object o ? o == null : obj == null; }
+        public static bool IsNull<T>(this T obj, out T objRef) where T : class { objRef = obj; return obj is Object o ? o == null : obj == null; }
         /// <summary>
         /// 对象不为空
         /// </summary>
         /// <typeparam name="T">对象类型</typeparam>
         /// <param name="obj">对象</param>
-        /// <param name="var">对象引用</param>
+        /// <param name="objRef">对象引用</param>
         /// <returns>不为空的真值</returns>
-        public static bool NotNull<T>(this T obj, out T var) where T : class { var = obj; return obj is Object o ? o != null : obj != null; }
+        public static bool NotNull<T>(this T obj, out T objRef) where T : class { objRef = obj; return obj is Object o ? o != null : obj != null; }
         /// <summary>
         /// 获取对象并返回
         /// </summary>
