@@ -146,9 +146,9 @@ namespace Utility
             var zMax = Math.Max(point.z, ZMax);
 
             var pos = new Vector3(xMin, yMin, zMin);
-            var vec = new Vector3(xMax, yMax, zMax);
+            var max = new Vector3(xMax, yMax, zMax);
 
-            return new Cuboid(true, pos, vec - pos);
+            return new Cuboid(true, pos, max - pos);
         }
 
         public Cuboid Encapsulate(Cuboid cuboid)
@@ -161,9 +161,9 @@ namespace Utility
             var zMax = Math.Max(cuboid.ZMax, ZMax);
 
             var pos = new Vector3(xMin, yMin, zMin);
-            var vec = new Vector3(xMax, yMax, zMax);
+            var max = new Vector3(xMax, yMax, zMax);
 
-            return new Cuboid(true, pos, vec - pos);
+            return new Cuboid(true, pos, max - pos);
         }
 
         #region IEquatable

@@ -17,12 +17,12 @@ namespace Utility
 			// A zero y scale flattens the shape onto the plane.
 			var scale = new Vector3(size.x, 0, size.y) * 0.5f;
 
-			var mtxr = Matrix4x4.TRS(position, rot, scale);
+			var matrix = Matrix4x4.TRS(position, rot, scale);
 
-			var p0 = mtxr.MultiplyPoint(new Vector3(1, 0, 1));
-			var p1 = mtxr.MultiplyPoint(new Vector3(1, 0, -1));
-			var p2 = mtxr.MultiplyPoint(new Vector3(-1, 0, -1));
-			var p3 = mtxr.MultiplyPoint(new Vector3(-1, 0, 1));
+			var p0 = matrix.MultiplyPoint(new Vector3(1, 0, 1));
+			var p1 = matrix.MultiplyPoint(new Vector3(1, 0, -1));
+			var p2 = matrix.MultiplyPoint(new Vector3(-1, 0, -1));
+			var p3 = matrix.MultiplyPoint(new Vector3(-1, 0, 1));
 
 			Gizmos.DrawLine(p0, p1);
 			Gizmos.DrawLine(p1, p2);
@@ -36,9 +36,9 @@ namespace Utility
 				return;
 
 			// forward must not be parallel to normal, or the rotation is undefined.
-			var trs = Quaternion.LookRotation(forward, normal);
+			var rot = Quaternion.LookRotation(forward, normal);
 			var scale = new Vector3(radius, 0, radius);
-			var matrix = Matrix4x4.TRS(position, trs, scale);
+			var matrix = Matrix4x4.TRS(position, rot, scale);
 
 			// Each step turns the vertex about the local up axis. For example, edgeCount 4 gives
 			// 90° steps.
@@ -47,11 +47,11 @@ namespace Utility
 			var v = new Vector3(0, 0, 1);
 			for (var i = 0; i < edgeCount; ++i)
 			{
-				var _v = r * v;
+				var next = r * v;
 
 				var v0 = matrix.MultiplyPoint(v);
-				var v1 = matrix.MultiplyPoint(_v);
-				v = _v;
+				var v1 = matrix.MultiplyPoint(next);
+				v = next;
 
 				Gizmos.DrawLine(v0, v1);
 			}

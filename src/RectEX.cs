@@ -998,12 +998,12 @@ namespace Utility
         /// </summary>
         public static Rect Encapsulate(this Rect rect, IEnumerable<Rect> targets)
         {
-            var listConstrainRect = targets as IList<Rect>;
-            if (listConstrainRect != null)
+            var targetList = targets as IList<Rect>;
+            if (targetList != null)
             {
-                for (var i = 0; i < listConstrainRect.Count; i++)
+                for (var i = 0; i < targetList.Count; i++)
                 {
-                    rect = rect.Encapsulate(listConstrainRect[i]);
+                    rect = rect.Encapsulate(targetList[i]);
                 }
             }
             else

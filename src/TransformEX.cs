@@ -91,16 +91,16 @@ namespace Utility
 		/// </summary>
 		public static string FindPath(this Transform t, Transform target)
 		{
-			using (var romperTokens = Buffers.SpawnList<string>(null))
+			using (var names = Buffers.SpawnList<string>(null))
 			{
 				for (Transform tr = target; tr != null; tr = tr.parent)
 				{
 					if (tr == t)
 					{
-						romperTokens.Reverse();
-						return string.Join("\\", (IEnumerable<string>)romperTokens);
+						names.Reverse();
+						return string.Join("\\", names);
 					}
-					romperTokens.Add(tr.name);
+					names.Add(tr.name);
 				}
 				return null;
 			}
