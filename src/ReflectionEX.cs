@@ -66,7 +66,7 @@ namespace Utility
         public static bool HasAttribute(this Type type, Type attributeType, bool inherit = true) => type.GetCustomAttributes(attributeType, inherit).Length != 0;
         public static bool HasAttribute<TAttribute>(this Type type, bool inherit = true) where TAttribute : Attribute => HasAttribute(type, typeof(TAttribute), inherit);
         public static bool HasAttribute(this MemberInfo member, Type attributeType, bool inherit = true) => member.GetCustomAttributes(attributeType, inherit).Length != 0;
-        public static bool HasAttribute<TAttribute>(this MethodInfo member, bool inherit = true) where TAttribute : Attribute => HasAttribute(member as MemberInfo, typeof(TAttribute), inherit);
+        public static bool HasAttribute<TAttribute>(this MethodInfo member, bool inherit = true) where TAttribute : Attribute => HasAttribute(member, typeof(TAttribute), inherit);
 
         public static TAttribute[] GetCustomAttributes<TAttribute>(this Type type, bool inherit = true) where TAttribute : Attribute => Array.ConvertAll(type.GetCustomAttributes(typeof(TAttribute), inherit), (obj) => (TAttribute)obj);
         public static TAttribute GetCustomAttribute<TAttribute>(this Type type, bool inherit = true) where TAttribute : Attribute {

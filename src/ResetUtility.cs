@@ -100,7 +100,7 @@ public static class ResetUtility
             m_resetAction_method?.Invoke(obj);
         }
 
-        private Exception TryGetException(MemberInfo member, string msg)
+        private Exception CreateException(MemberInfo member, string msg)
         {
             return new Exception($"ResetAttribute in class [{classType.Name}] on [{member.Name}]: {msg}");
         }
@@ -120,7 +120,7 @@ public static class ResetUtility
             {
                 case ResetTypes.IReset:
                     if (!memberType.HasInterface<IReset>())
-                        throw TryGetException(m, "is not IReset");
+                        throw CreateException(m, "is not IReset");
 
                     // For a struct member, getMember returns a boxed copy. Reset changes only that
                     // copy, so it must be written back or the change is lost.
@@ -142,33 +142,33 @@ public static class ResetUtility
                     return obj => ((IReset)getMember(obj))?.Reset();
                 case ResetTypes.ICollectionClear:
                     var clearInfo = memberType.GetInterfaceMethod(typeof(ICollection<>), "Clear", null)
-                        ?? throw TryGetException(m, "cannot find method Clear()");
+                        ?? throw CreateException(m, "cannot find method Clear()");
                     return obj => getMember(obj).Invoke(clearInfo, null);
                 case ResetTypes.SetDefault:
                 {
                     if (!IsValueMatch(att.defaultValue, memberType))
-                        throw TryGetException(m, "default value type not match");
+                        throw CreateException(m, "default value type not match");
                     // Readonly fields and get-only properties are rejected here, at build time,
                     // not when a reset runs.
                     if (m is FieldInfo f)
                     {
                         if (f.IsInitOnly)
-                            throw TryGetException(m, "field is readonly");
+                            throw CreateException(m, "field is readonly");
                         return obj => f.SetValue(obj, att.defaultValue);
                     }
                     if (m is PropertyInfo p)
                     {
                         if (!p.CanWrite)
-                            throw TryGetException(m, "property is readonly");
+                            throw CreateException(m, "property is readonly");
                         return obj => p.SetValue(obj, att.defaultValue);
                     }
-                    throw TryGetException(m, "member is not field or property");
+                    throw CreateException(m, "member is not field or property");
                 }
                 case ResetTypes.SetArrayItemDefault:
                     if (!memberType.IsArray)
-                        throw TryGetException(m, "is not array type");
+                        throw CreateException(m, "is not array type");
                     if (!IsValueMatch(att.defaultValue, memberType.GetElementType()))
-                        throw TryGetException(m, "default value type not match");
+                        throw CreateException(m, "default value type not match");
 
                     // A null default clears the array through IList.Clear, which sets every
                     // element to its default and keeps the length. For example, an int[] becomes
@@ -191,7 +191,7 @@ public static class ResetUtility
                     // Reset is looked up on the member's type and its base types, as IsAutoClearType
                     // matches subclasses of the registered types.
                     var resetInfo = memberType.GetParamLessMethod("Reset", flag & ~BindingFlags.DeclaredOnly)
-                        ?? throw TryGetException(m, "cannot find method Reset()");
+                        ?? throw CreateException(m, "cannot find method Reset()");
                     return obj =>
                     {
                         var mObj = getMember(obj);
@@ -201,7 +201,7 @@ public static class ResetUtility
                     };
                 case ResetTypes.CallClear:
                     var clearInfo2 = memberType.GetParamLessMethod("Clear", flag & ~BindingFlags.DeclaredOnly)
-                        ?? throw TryGetException(m, "cannot find method Clear()");
+                        ?? throw CreateException(m, "cannot find method Clear()");
                     return obj =>
                     {
                         var mObj = getMember(obj);
@@ -214,14 +214,14 @@ public static class ResetUtility
                     // Type.IsClass is false for interfaces, so a member declared as IPoolItem
                     // itself is rejected. It must be declared as a class type.
                     if (!memberType.IsClass)
-                        throw TryGetException(m, "is not class");
+                        throw CreateException(m, "is not class");
                     if (!memberType.HasInterface<IPoolItem>())
-                        throw TryGetException(m, "is not IPoolItem");
+                        throw CreateException(m, "is not IPoolItem");
 
                     if (m is FieldInfo f)
                     {
                         if (f.IsInitOnly)
-                            throw TryGetException(m, "field is readonly");
+                            throw CreateException(m, "field is readonly");
                         return obj =>
                         {
                             IPoolItem item = (IPoolItem)f.GetValue(obj);
@@ -238,7 +238,7 @@ public static class ResetUtility
                     if (m is PropertyInfo p)
                     {
                         if (!p.CanWrite)
-                            throw TryGetException(m, "property is readonly");
+                            throw CreateException(m, "property is readonly");
                         return obj =>
                         {
                             IPoolItem item = (IPoolItem)p.GetValue(obj);
@@ -249,10 +249,10 @@ public static class ResetUtility
                             }
                         };
                     }
-                    throw TryGetException(m, "member is not field or property");
+                    throw CreateException(m, "member is not field or property");
                 }
                 default:
-                    throw TryGetException(m, "cannot decide reset type");
+                    throw CreateException(m, "cannot decide reset type");
             }
         }
 
@@ -297,11 +297,11 @@ public static class ResetUtility
                 return null;
 
             if (!m.IsParamLess())
-                throw TryGetException(m, "method is not param less");
+                throw CreateException(m, "method is not param less");
             // [OnReset] is not allowed on value types. Any such method makes building the Meta
             // throw.
             if (classType.IsValueType)
-                throw TryGetException(m, "Cannot use [OnReset] method in a value type");
+                throw CreateException(m, "Cannot use [OnReset] method in a value type");
 
             return obj => m.Invoke(obj, null);
         }
